@@ -3,7 +3,6 @@ using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Management.Instrumentation;
 using Windows.Data.Xml.Dom;
 using Windows.Foundation.Collections;
 using Windows.UI.Notifications;

@@ -343,17 +343,16 @@ namespace CalteNor {
             this.AlririoNotifyIcon.Text = app_name;
             this.AlririoNotifyIcon.Icon = new Icon(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/UI/Logo-NoMargins_256.ico")).Stream);
             this.AlririoNotifyIcon.Click += this.AlririoNotifyIcon_Click;
-            System.Windows.Forms.ContextMenu trayMenu = new System.Windows.Forms.ContextMenu();
-            System.Windows.Forms.MenuItem menuItem_Exit = new System.Windows.Forms.MenuItem();
-            menuItem_Exit.Index = 0;
+            System.Windows.Forms.ContextMenuStrip trayMenu = new System.Windows.Forms.ContextMenuStrip();
+            System.Windows.Forms.ToolStripMenuItem menuItem_Exit = new System.Windows.Forms.ToolStripMenuItem();
             if (Resources["Exit"] != null) {
                 menuItem_Exit.Text = Resources["Exit"].ToString();
             } else {
                 menuItem_Exit.Text = "Exit";
             }
             menuItem_Exit.Click += this.App_Exit_by_TrayICON;
-            trayMenu.MenuItems.Add(menuItem_Exit);
-            this.AlririoNotifyIcon.ContextMenu = trayMenu;
+            trayMenu.Items.Add(menuItem_Exit);
+            this.AlririoNotifyIcon.ContextMenuStrip = trayMenu;
             this.AlririoNotifyIcon.Visible = true;
         }
 
