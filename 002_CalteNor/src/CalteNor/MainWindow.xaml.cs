@@ -488,7 +488,7 @@ namespace CalteNor {
                     } else if (wifi_strength / 25 == 3) {
                         Image_WiFi_Status.Source = new BitmapImage(new Uri("pack://application:,,,/UI/WiFi/WiFi_3@2x.png"));
                     } else {
-                        Image_WiFi_Status.Source = new BitmapImage(new Uri("pack://application:,,,/UI/WiFi/WiFi_0@2x.png"));
+                        Image_WiFi_Status.Source = new BitmapImage(new Uri("pack://application:,,,/UI/WiFi/WiFi_3@2x.png"));
                     }
                     Toggle_Background_Detect.IsChecked = true;
                 } else {
@@ -878,7 +878,7 @@ namespace CalteNor {
         }
 
         private void Button_FAQs_Click(object sender, RoutedEventArgs e) {
-            Process.Start("https://support.example/files/faq/qa.html");
+            Process.Start(new ProcessStartInfo("https://support.example/files/faq/qa.html") { UseShellExecute = true });
         }
 
         private async void Button_CheckWiFi_Click(object sender, RoutedEventArgs e) {

@@ -194,7 +194,7 @@ namespace CalteNor.Page
 
         private void Button_FAQs_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("https://support.example/faq/index.html");
+            Process.Start(new ProcessStartInfo("https://support.example/faq/index.html") { UseShellExecute = true });
         }
 
         public void OTA_CheckResult(object sender, EventArgs e)
@@ -299,7 +299,7 @@ namespace CalteNor.Page
 
         private void Button_Privacy_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("https://www.privacy.example/privacy");
+            Process.Start(new ProcessStartInfo("https://www.privacy.example/privacy") { UseShellExecute = true });
         }
 
         private void CheckBox_HWEncode_Checked(object sender, RoutedEventArgs e)
