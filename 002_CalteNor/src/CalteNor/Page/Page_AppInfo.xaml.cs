@@ -261,6 +261,8 @@ namespace CalteNor.Page
                     CheckBox_AutoStart.IsChecked = true;
                 else
                     CheckBox_AutoStart.IsChecked = false;
+
+                CheckBox_HWEncode.IsChecked = MainWindow.mUseHWEncode;
             }
             else // the calling thread does not own the dispatcher, and needs to use the Invoke
             {
@@ -278,6 +280,8 @@ namespace CalteNor.Page
                         CheckBox_AutoStart.IsChecked = true;
                     else
                         CheckBox_AutoStart.IsChecked = false;
+
+                    CheckBox_HWEncode.IsChecked = MainWindow.mUseHWEncode;
                 });
             }
 
