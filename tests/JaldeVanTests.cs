@@ -6,8 +6,8 @@ namespace Tests
 {
     public class JaldeVanTests
     {
-        // JaldeVan under Mono, in a folder holding a copy of stubs/Driver; the install stand-in
-        // leaves Driver/driver_state.txt and the uninstall one removes it.
+        // JaldeVan under Mono, copied beside a copy of stubs/Driver and started from another
+        // folder; the install stand-in leaves Driver/driver_state.txt and the uninstall one removes it.
         [Fact]
         public void Arguments_choose_the_install_or_the_uninstall_script()
         {
@@ -18,20 +18,23 @@ namespace Tests
             {
                 File.Copy(script, Path.Combine(driver, Path.GetFileName(script)));  // keeps the run bit
             }
+            string jaldeVan = Path.Combine(folder, "JaldeVan.exe");
+            File.Copy(Built.Net48Exe("003_JaldeVan", "JaldeVan.exe"), jaldeVan);
+            string elsewhere = Directory.CreateDirectory(Path.Combine(folder, "elsewhere")).FullName;
             string state = Path.Combine(driver, "driver_state.txt");
             try
             {
-                RunJaldeVan(folder, "install");
+                RunJaldeVan(jaldeVan, elsewhere, "install");
                 Assert.True(File.Exists(state));
 
-                RunJaldeVan(folder, "uninstall");
+                RunJaldeVan(jaldeVan, elsewhere, "uninstall");
                 Assert.False(File.Exists(state));
 
-                RunJaldeVan(folder, "");
+                RunJaldeVan(jaldeVan, elsewhere, "");
                 Assert.True(File.Exists(state));
 
-                RunJaldeVan(folder, "uninstall");
-                RunJaldeVan(folder, "repair");
+                RunJaldeVan(jaldeVan, elsewhere, "uninstall");
+                RunJaldeVan(jaldeVan, elsewhere, "repair");
                 Assert.True(File.Exists(state));
             }
             finally
@@ -40,9 +43,9 @@ namespace Tests
             }
         }
 
-        private static void RunJaldeVan(string folder, string argument)
+        private static void RunJaldeVan(string jaldeVan, string folder, string argument)
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Built.Net48Exe("003_JaldeVan", "JaldeVan.exe") + "\" " + argument);
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + jaldeVan + "\" " + argument);
             start.WorkingDirectory = folder;
             start.Environment["MONO_IOMAP"] = "all";
             start.RedirectStandardOutput = true;

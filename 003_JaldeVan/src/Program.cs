@@ -13,7 +13,7 @@ namespace JaldeVan
             try
             {
                 //All Driver Folder
-                string currentPath = Directory.GetCurrentDirectory() + "\\Driver";
+                string currentPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Driver";
                 Debug.WriteLine("Alririo Install_Uninstall_Driver: Curr Path = " + currentPath);
                 pro.StartInfo.WorkingDirectory = currentPath;//!!!!!!!!!!!important!!!!!!!!!!
                 pro.StartInfo.FileName = currentPath + "\\udriver.bat";
@@ -42,7 +42,7 @@ namespace JaldeVan
             try
             {
                 //All Driver Folder
-                string currentPath = Directory.GetCurrentDirectory() + "\\Driver";
+                string currentPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Driver";
                 Debug.WriteLine("Alririo Install_Uninstall_Driver: Curr Path = " + currentPath);
                 pro.StartInfo.WorkingDirectory = currentPath;//!!!!!!!!!!!important!!!!!!!!!!
                 pro.StartInfo.FileName = currentPath + "\\alririo_uninstall_install.bat";
@@ -79,18 +79,18 @@ namespace JaldeVan
 
                 if (String.Compare(args[0], "install") == 0)
                 {
-                    Uninstall_Install_DisplayPass_Driver();
+                    Environment.ExitCode = Uninstall_Install_DisplayPass_Driver() ? 0 : 1;
                     Debug.WriteLine("Alririo Install_Uninstall_Driver: Call Install");
                 }
                 else if (String.Compare(args[0], "uninstall") == 0)
                 {
-                    Uninstall_DisplayPass_Driver();
+                    Environment.ExitCode = Uninstall_DisplayPass_Driver() ? 0 : 1;
                     Debug.WriteLine("Alririo Install_Uninstall_Driver: Call Uninstall");
                 }
                 else
                 {
                     //Default call install
-                    Uninstall_Install_DisplayPass_Driver();
+                    Environment.ExitCode = Uninstall_Install_DisplayPass_Driver() ? 0 : 1;
                     Debug.WriteLine("Alririo Install_Uninstall_Driver: Call Install");
                 }
 
@@ -98,7 +98,7 @@ namespace JaldeVan
             else
             {
                 //Default call install
-                Uninstall_Install_DisplayPass_Driver();
+                Environment.ExitCode = Uninstall_Install_DisplayPass_Driver() ? 0 : 1;
                 Debug.WriteLine("Alririo Install_Uninstall_Driver: Call Install");
             }
 
