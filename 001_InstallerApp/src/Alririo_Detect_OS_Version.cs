@@ -45,8 +45,10 @@ namespace Installer_App
         public static bool IsCurrentOSContains(string name)
         {
             RegistryKey rk = Registry.LocalMachine;
-            RegistryKey sk1 = rk.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
-            return (((string)sk1.GetValue("ProductName")).Contains(name));
+            using (RegistryKey sk1 = rk.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+            {
+                return (((string)sk1.GetValue("ProductName")).Contains(name));
+            }
         }
 
         public static bool IsWindows8Dot1()
@@ -55,7 +57,7 @@ namespace Installer_App
         }
         public static bool IsWindows10()
         {
-            return IsCurrentOSContains("Windows 10");
+            return IsCurrentOSContains("Windows 10") && !IsWindows11();
         }
 
 
