@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -117,6 +118,36 @@ namespace Tests
 
             Assert.Null(unreachable);
             Assert.False(Alririo_OTA.IsWithNewversion());
+        }
+
+        // A download that fails, here because the server is gone, starts no installer and does
+        // not end the app.
+        [Fact]
+        public void A_failed_download_starts_no_installer()
+        {
+            Version installed = Assembly.GetEntryAssembly().GetName().Version;
+            Version newer = new Version(installed.Major, installed.Minor, installed.Build, installed.Revision + 1);
+            string url = "http://127.0.0.1:" + FreePort() + "/AlveRa/AlveRa_version.xml";
+            using (Serve(url, AppInfo(newer)))
+            {
+                Assert.True(Check(url).args.IsUpdateAvailable);
+            }
+
+            ManualResetEventSlim completed = new ManualResetEventSlim();
+            EventHandler onDownload = (sender, e) => { if (Alririo_OTA.mIsCompelete) completed.Set(); };
+            Alririo_OTA.DownloadStateChanged += onDownload;
+            try
+            {
+                Alririo_OTA.DownloadUpdate();
+
+                Assert.False(completed.Wait(TimeSpan.FromSeconds(3)));
+                Assert.False(Alririo_OTA.mIsCompelete);
+            }
+            finally
+            {
+                Alririo_OTA.DownloadStateChanged -= onDownload;
+                File.Delete(Path.Combine(Path.GetTempPath(), "AlveRa_" + newer.ToString().Replace(".", "") + ".exe"));
+            }
         }
     }
 }

@@ -153,7 +153,7 @@ namespace CalteNor
                 {
                     Inputs =
                     {
-                        new ToastSelectionBox("status")
+                        new ToastSelectionBox("Rx_Device")
                         {
                             DefaultSelectionBoxItemId = "1",
                             Items =
@@ -166,11 +166,11 @@ namespace CalteNor
                     },
                     Buttons =
                     {
-                        new ToastButton("Mirroring Mode", "action=MirroringEvent&eventId=63851")
+                        new ToastButton("Mirroring Mode", "Mirroring")
                         {
                             ActivationType = ToastActivationType.Background
                         },
-                         new ToastButton("Extended Mode", "action=ExtendedEvent&eventId=63851")
+                         new ToastButton("Extended Mode", "Extended")
                         {
                             ActivationType = ToastActivationType.Background
                         }

@@ -104,8 +104,8 @@ namespace CalteNor {
             string current_language = System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             string current_Culturename = System.Globalization.CultureInfo.CurrentCulture.Name;
 
-            Debug.WriteLine("Alririo: The current culture is {0}", System.Globalization.CultureInfo.CurrentCulture.Name);
-            Debug.WriteLine("Alririo: The current culture DisplayName is {0}", System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+            Debug.WriteLine("Alririo: The current culture is " + System.Globalization.CultureInfo.CurrentCulture.Name);
+            Debug.WriteLine("Alririo: The current culture DisplayName is " + System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: The current culture is " + System.Globalization.CultureInfo.CurrentCulture.Name + ", " +
                                                                    System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             ResourceDic = new ResourceDictionary();
@@ -335,6 +335,7 @@ namespace CalteNor {
             ToastNotificationManagerCompat.History.Clear();
             DisplayPass_API.Destroy_DisplayPass();
             mWiFiInfo.Stop_WMI_WiFi_Watcher();
+            this.AlririoNotifyIcon.Dispose();
             Debug.WriteLine("Alririo: Window_WirelessCasting_Closed = " + e);
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Window_WirelessCasting_Closed = " + e);
         }
@@ -812,8 +813,8 @@ namespace CalteNor {
         }
 
         private void Background_Version_Detect() {
-            Alririo_OTA.Start_OTA(Alririo_OTA_Declare.UPDATE_CHECK_LINK);
             Alririo_OTA.ServerStateChanged += OTA_CheckResult;
+            Alririo_OTA.Start_OTA(Alririo_OTA_Declare.UPDATE_CHECK_LINK);
         }
 
         private void OTA_CheckResult(object sender, System.EventArgs e) {

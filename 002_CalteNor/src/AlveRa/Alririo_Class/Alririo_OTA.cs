@@ -68,6 +68,18 @@ namespace AlveRa.Alririo_Class
 
         private static void background_backgroundWorker_WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error is not null)
+            {
+                Debug.WriteLine("Alririo: Alririo OTA: check failed, " + e.Error.Message);
+                Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Alririo OTA: check failed, " + e.Error.Message, true);
+                if (CheckForUpdateEvent != null)
+                {
+                    CheckForUpdateEvent(null);
+                }
+                ServerStateChanged = null; //avoid call multiple times
+                return;
+            }
+
             if (IsFindNewVersion)
             {
                 Debug.WriteLine("Alririo: Alririo OTA: Is New version = " + IsFindNewVersion + ", Version = " + CurrentVersion?.ToString());
@@ -130,6 +142,7 @@ namespace AlveRa.Alririo_Class
                 }
                 return;
             }
+            using WebResponse appCastResponse = response;
 
             if (backgroundWorker.CancellationPending)
             {
@@ -148,6 +161,12 @@ namespace AlveRa.Alririo_Class
                 {
                     Debug.WriteLine("Alririo: Alririo OTA: no XAML file");
                     Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + "  Alririo OTA: no XAML file", true);
+                    if (CheckForUpdateEvent != null)
+                    {
+                        CheckForUpdateEvent(null);
+                    }
+                    ServerStateChanged = null; //avoid call multiple times
+                    return;
                 }
 
             }
@@ -361,7 +380,7 @@ namespace AlveRa.Alririo_Class
 
         private static void OnDownloadComplete(object sender, AsyncCompletedEventArgs e)
         {
-            if (e.Cancelled == false)
+            if (e.Cancelled == false && e.Error == null)
             {
                 mProgressbar_current_value = 100;
                 mIsCompelete = true;

@@ -10,7 +10,7 @@ namespace AlveRa.Alririo_Class
             try
             {
                 // Set the application to run at startup
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+                using RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                 Assembly curAssembly = Assembly.GetExecutingAssembly();
 
                 if (Is_Run_As_StartUp)

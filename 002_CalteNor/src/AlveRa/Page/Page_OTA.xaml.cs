@@ -41,8 +41,8 @@ namespace AlveRa.Page
         {
             string strSystemLanguage = System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             string strSystemCountry = System.Globalization.CultureInfo.CurrentCulture.Name;
-            System.Diagnostics.Debug.WriteLine("Alririo: The current culture is {0}", System.Globalization.CultureInfo.CurrentCulture.Name);
-            System.Diagnostics.Debug.WriteLine("Alririo: The current culture DisplayName is {0}", System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+            System.Diagnostics.Debug.WriteLine("Alririo: The current culture is " + System.Globalization.CultureInfo.CurrentCulture.Name);
+            System.Diagnostics.Debug.WriteLine("Alririo: The current culture DisplayName is " + System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_OTA: current culture = " + System.Globalization.CultureInfo.CurrentCulture.Name, true);
 
             ResourceDictionary resource = new ResourceDictionary();
@@ -177,15 +177,16 @@ namespace AlveRa.Page
             if (AlveRa.Alririo_Class.Alririo_OTA.IsFindNewVersion == true)
             {
                 TabControl_OTA.SelectedIndex = TABCONTROL_INDEX_DOWNLOADING;
-                AlveRa.Alririo_Class.Alririo_OTA.DownloadUpdate();
+                AlveRa.Alririo_Class.Alririo_OTA.DownloadStateChanged -= new EventHandler(OTA_DownloadStatus);
                 AlveRa.Alririo_Class.Alririo_OTA.DownloadStateChanged += new EventHandler(OTA_DownloadStatus);
+                AlveRa.Alririo_Class.Alririo_OTA.DownloadUpdate();
             }
         }
 
         private void Start_OTA()
         {
-            AlveRa.Alririo_Class.Alririo_OTA.Start_OTA(AlveRa.Alririo_Class.Alririo_OTA_Declare.UPDATE_CHECK_LINK);
             AlveRa.Alririo_Class.Alririo_OTA.ServerStateChanged += new EventHandler(OTA_CheckResult);
+            AlveRa.Alririo_Class.Alririo_OTA.Start_OTA(AlveRa.Alririo_Class.Alririo_OTA_Declare.UPDATE_CHECK_LINK);
         }
 
         private void OTA_CheckResult(object sender, EventArgs e)

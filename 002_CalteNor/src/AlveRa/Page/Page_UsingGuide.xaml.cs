@@ -35,8 +35,8 @@ namespace AlveRa.Page
         {
             string launguage = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             string cultureName = CultureInfo.CurrentCulture.Name;
-            System.Diagnostics.Debug.WriteLine(@"Alririo: The current culture is {0}", CultureInfo.CurrentCulture.Name);
-            System.Diagnostics.Debug.WriteLine(@"Alririo: The current culture DisplayName is {0}", CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+            System.Diagnostics.Debug.WriteLine(@"Alririo: The current culture is " + CultureInfo.CurrentCulture.Name);
+            System.Diagnostics.Debug.WriteLine(@"Alririo: The current culture DisplayName is " + CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: current culture = " + CultureInfo.CurrentCulture.Name, true);
             ResourceDictionary rd = new ResourceDictionary();
             string osOSDefaultLanguage = null;

@@ -35,17 +35,18 @@ namespace CalteNor.Alririo_Class
         #region netsh int IP
         /// <summary>
         /// Reads the whole netsh output, then takes the text after the colon on the first line
-        /// containing "SSID" and on the first containing "Signal". For example, "Signal : 87%"
-        /// gives "87%", splitting on '%' gives "87", and Wifi_Strength becomes 87; a number outside
-        /// 0..100 leaves it at -1. If the output has no "SSID", Wifi_Strength keeps the caller's
-        /// value and the fixed no-WiFi message is returned.
+        /// containing "SSID", and the signal from the colon before the first '%' up to that '%',
+        /// since some systems translate the signal's label. For example, "Signal : 87%" gives
+        /// "87%", splitting on '%' gives "87", and Wifi_Strength becomes 87; no '%', or a number
+        /// outside 0..100, leaves it at -1. If the output has no "SSID", Wifi_Strength keeps the
+        /// caller's value and the fixed no-WiFi message is returned.
         /// </summary>
         public string showConnectedId(ref int Wifi_Strength)
         {
             string IP_SSID = "";
             string Connceted_strength = "";
 
-            Process objProcess = new Process();
+            using Process objProcess = new Process();
             objProcess.StartInfo.FileName = "netsh.exe";
             objProcess.StartInfo.Arguments = "wlan show interfaces";
             objProcess.StartInfo.UseShellExecute = false;
@@ -66,9 +67,8 @@ namespace CalteNor.Alririo_Class
                 IP_SSID = IP_SSID.Substring(IP_SSID.IndexOf(":"));
                 IP_SSID = IP_SSID.Substring(2, IP_SSID.IndexOf("\n")).Trim();
 
-                Connceted_strength = strOutput.Substring(strOutput.IndexOf("Signal"));
-                Connceted_strength = Connceted_strength.Substring(Connceted_strength.IndexOf(":"));
-                Connceted_strength = Connceted_strength.Substring(2, Connceted_strength.IndexOf("\n")).Trim();
+                Connceted_strength = strOutput.Substring(0, strOutput.IndexOf("%") + 1);
+                Connceted_strength = Connceted_strength.Substring(Connceted_strength.LastIndexOf(":") + 1).Trim();
 
                 Debug.WriteLine("Alririo: WIFI connected to " + IP_SSID + "  " + Connceted_strength);
                 Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: WIFI connected to " + IP_SSID + "  " + Connceted_strength, true);
@@ -91,7 +91,7 @@ namespace CalteNor.Alririo_Class
         {
             string iSID = "";
             Wifi_Strength = -1;
-            Process objProcess = new Process();
+            using Process objProcess = new Process();
             objProcess.StartInfo.FileName = "netsh.exe";
             objProcess.StartInfo.Arguments = "wlan show interfaces";
             objProcess.StartInfo.UseShellExecute = false;
@@ -105,7 +105,7 @@ namespace CalteNor.Alririo_Class
             {
                 Debug.WriteLine("Alririo: ReadLine = " + line_counter + " = " + strOutput);
                 Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: ReadLine = " + line_counter + " = " + strOutput, true);
-                if (strOutput != null && strOutput.Contains("SSID") && line_counter == 10)
+                if (strOutput != null && strOutput.TrimStart().StartsWith("SSID"))
                 {
                     iSID = strOutput.Substring(strOutput.IndexOf("SSID"));
                     iSID = iSID.Substring(iSID.IndexOf(":") + 1);
@@ -115,7 +115,7 @@ namespace CalteNor.Alririo_Class
                         Debug.WriteLine("Alririo: ReadLine @@@@@ = Wifi_Strength = " + iSID[i].ToString());
                     }
                 }
-                else if (strOutput != null && strOutput.Contains("%") && line_counter == 21)
+                else if (strOutput != null && strOutput.Contains("%") && Wifi_Strength == -1)
                 {
                     // Splitting on both ':' and '%' puts the number in words[1]: "    Signal : 87%
                     // " becomes "    Signal ", " 87" and " ", and int.Parse accepts the

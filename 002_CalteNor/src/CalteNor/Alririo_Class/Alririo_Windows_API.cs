@@ -195,7 +195,8 @@ namespace CalteNor.Alririo_Class
         /// cbData counts bytes in the system default ANSI code page plus one for the null:
         /// "Alririo_ActiveApp" is 17 bytes, so cbData is 18. StructureToPtr writes the struct into
         /// an unmanaged block whose lpData points to a native ANSI copy of the string. Because
-        /// SendMessage is synchronous, that block stays valid while the target handles it.
+        /// SendMessage is synchronous, that block stays valid while the target handles it; both are
+        /// freed once it returns.
         /// </summary>
         public static void SendAlririoMessage(IntPtr hWnd, string message)
         {
@@ -210,6 +211,8 @@ namespace CalteNor.Alririo_Class
             var bRet = SendMessage(hWnd, Alririo_Windows_API.WM_ALRIRIO_MESSAGE, 0, lpData);
             Debug.WriteLine("Alririo: Send Message result = " + bRet + Marshal.GetLastWin32Error());
             AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + " Alririo Windows_API: Send Message result = " + bRet + Marshal.GetLastWin32Error(), true);
+            Marshal.DestroyStructure<ALRIRIO_MESSAGE_STRUCT>(lpData);
+            Marshal.FreeHGlobal(lpData);
         }
         #endregion
         #region winapi GetWindowHandle

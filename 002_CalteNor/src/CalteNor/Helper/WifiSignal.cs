@@ -169,7 +169,7 @@ namespace CalteNor.Helper
                 Byte[] retID = connAttributes.wlanAssociationAttributes.dot11Ssid.ucSSID;
 
                 int length = (int)connAttributes.wlanAssociationAttributes.dot11Ssid.uSSIDLength;
-                string cur_ssid = Encoding.ASCII.GetString(retID, 0, length);
+                string cur_ssid = Encoding.UTF8.GetString(retID, 0, length);
                 Signal = retSignal;
                 SSID = cur_ssid;
                 Debug.WriteLine("Alririo: Get_Connected_SSID and signal = " + cur_ssid + ", " + retSignal.ToString());

@@ -39,8 +39,8 @@ namespace CalteNor.Page
             string language = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             string Name = CultureInfo.CurrentCulture.Name;
 
-            System.Diagnostics.Debug.WriteLine("Alririo: The current culture is {0}", System.Globalization.CultureInfo.CurrentCulture.Name);
-            System.Diagnostics.Debug.WriteLine("Alririo: The current culture DisplayName is {0}", System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+            System.Diagnostics.Debug.WriteLine("Alririo: The current culture is " + System.Globalization.CultureInfo.CurrentCulture.Name);
+            System.Diagnostics.Debug.WriteLine("Alririo: The current culture DisplayName is " + System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_AppInfo: current culture = " + System.Globalization.CultureInfo.CurrentCulture.Name, true);
 
             ResourceDictionary dict = new ResourceDictionary();

@@ -52,8 +52,8 @@ namespace CalteNor.Page
         {
             var languageTwoLetter = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             var currentCulture = CultureInfo.CurrentCulture.Name;
-            System.Diagnostics.Debug.WriteLine("Alririo: The current culture is {0}", System.Globalization.CultureInfo.CurrentCulture.Name);
-            System.Diagnostics.Debug.WriteLine("Alririo: The current culture DisplayName is {0}", CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+            System.Diagnostics.Debug.WriteLine("Alririo: The current culture is " + System.Globalization.CultureInfo.CurrentCulture.Name);
+            System.Diagnostics.Debug.WriteLine("Alririo: The current culture DisplayName is " + CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: Rcurrent culture = " + CultureInfo.CurrentCulture.Name, true);
             ResourceDictionary WinMsg = new ResourceDictionary();
 
@@ -315,6 +315,10 @@ namespace CalteNor.Page
 
         private void list_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            if (ListBox_DeviceList.SelectedIndex < 0)
+            {
+                return;
+            }
             Form.mSelectRxDevice_index = unchecked((uint)ListBox_DeviceList.SelectedIndex);
 
             Form.UIData.Current_device = Form.mAvaliable_Rx_Devices[ListBox_DeviceList.SelectedIndex];

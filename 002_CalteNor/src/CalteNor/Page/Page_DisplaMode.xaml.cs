@@ -23,6 +23,7 @@ namespace CalteNor.Page
     {
         MainWindow Form = System.Windows.Application.Current.Windows[0] as MainWindow;
         DisplayPass_API.DPS_ERROR mResult = DisplayPass_API.DPS_ERROR.DPS_ERROR_CONNECT_DEVICE_FAIL;
+        static readonly object mCast_Lock = new object();
 
 
 
@@ -56,8 +57,8 @@ namespace CalteNor.Page
             string language_langname = System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             string language_langname_langcountryname = System.Globalization.CultureInfo.CurrentCulture.Name;
 
-            Debug.WriteLine("Alririo: The current culture is {0}", System.Globalization.CultureInfo.CurrentCulture.Name);
-            Debug.WriteLine("Alririo: The current culture DisplayName is {0}", System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+            Debug.WriteLine("Alririo: The current culture is " + System.Globalization.CultureInfo.CurrentCulture.Name);
+            Debug.WriteLine("Alririo: The current culture DisplayName is " + System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DisplayMode: current culture = " + System.Globalization.CultureInfo.CurrentCulture.Name, true);
 
             ResourceDictionary resourceDictionary = new ResourceDictionary();
@@ -199,14 +200,20 @@ namespace CalteNor.Page
         {
             Task.Run(() =>
             {
-                Cast_To_MirroMode(Form.mSelectRxDevice_index);
+                lock (mCast_Lock)
+                {
+                    Cast_To_MirroMode(Form.mSelectRxDevice_index);
+                }
             });
         }
         private void radioButton_Extend_Click(object sender, RoutedEventArgs e)
         {
              Task.Run(() =>
              {
-                 Cast_To_ExtendMode(Form.mSelectRxDevice_index);
+                 lock (mCast_Lock)
+                 {
+                     Cast_To_ExtendMode(Form.mSelectRxDevice_index);
+                 }
              });
         }
         private void Button_Disconnect_Click(object sender, RoutedEventArgs e)
