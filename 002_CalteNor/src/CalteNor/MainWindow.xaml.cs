@@ -19,7 +19,7 @@ using Windows.System;
 using AlveRa.Alririo_Class;
 using AlveRa.Page;
 using CalteNor.Alririo_Class;
-using CalteNor.DissPass_SDK;
+using CalteNor.DisplayPass_SDK;
 using CalteNor.Helper;
 using CalteNor.Page;
 using Microsoft.Toolkit.Uwp.Notifications;

@@ -1,7 +1,7 @@
 using AlveRa.Alririo_Class;
 using CalteNor;
 using CalteNor.Alririo_Class;
-using CalteNor.DissPass_SDK;
+using CalteNor.DisplayPass_SDK;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -8,7 +8,7 @@ using System.Diagnostics;
 using Windows.UI.Notifications;
 using Microsoft.Toolkit.Uwp.Notifications;
 using AlveRa;
-using CalteNor.DissPass_SDK;
+using CalteNor.DisplayPass_SDK;
 using CalteNor;
 using AlveRa.Page;
 

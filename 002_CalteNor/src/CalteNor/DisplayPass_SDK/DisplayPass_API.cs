@@ -5,7 +5,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace CalteNor.DissPass_SDK
+namespace CalteNor.DisplayPass_SDK
 {
     public enum DISPLAY_MODE
     {
