@@ -134,14 +134,14 @@ namespace Tests
             }
 
             ManualResetEventSlim completed = new ManualResetEventSlim();
-            EventHandler onDownload = (sender, e) => { if (Alririo_OTA.mIsCompelete) completed.Set(); };
+            EventHandler onDownload = (sender, e) => { if (Alririo_OTA.mIsComplete) completed.Set(); };
             Alririo_OTA.DownloadStateChanged += onDownload;
             try
             {
                 Alririo_OTA.DownloadUpdate();
 
                 Assert.False(completed.Wait(TimeSpan.FromSeconds(3)));
-                Assert.False(Alririo_OTA.mIsCompelete);
+                Assert.False(Alririo_OTA.mIsComplete);
             }
             finally
             {

@@ -49,9 +49,9 @@ namespace CalteNor {
         private int mAM_Search_Interval = 1;
         private bool mInit_Result  = false;
         private DateTime time_start;
-        public static bool mIsPressFormMain_UsingGuide = true;
-        public static bool mIsPressFormMain_AppInfo = true;
-        public static bool mIsPressFormMain_OTA = true;
+        public static bool mIsPressFromMain_UsingGuide = true;
+        public static bool mIsPressFromMain_AppInfo = true;
+        public static bool mIsPressFromMain_OTA = true;
         public static bool mUseHWEncode = false;   //by default, Use SWencode
         private Alririo_Notification      mNotification = new Alririo_Notification();
         private BackgroundWorker       background_Init_DisplayPass = new BackgroundWorker();
@@ -61,7 +61,7 @@ namespace CalteNor {
         private Alririo_Get_WIFI_Info     mWiFiInfo = new Alririo_Get_WIFI_Info();
         private bool                   mWiFiConnected = false, mIsFoundDevice = false, mIsShowNotification = false, mIsDeviceConnected = false;
         public string                  mCurrent_Connected_Device = "", mPrevious_Connected_Device = "";
-        public List<string>            mAvaliable_Rx_Devices = new List<string>();
+        public List<string>            mAvailable_Rx_Devices = new List<string>();
         public int                     mCurrent_DisplayMode = (int)DISPLAY_MODE.DPS_DISPLAY_MODE_MIRROR,
                                        mPress_DisplayMode = (int)DISPLAY_MODE.DPS_DISPLAY_MODE_MIRROR;
         public Alririo_DataBinding UIData = new Alririo_DataBinding();
@@ -93,10 +93,10 @@ namespace CalteNor {
                 }); //Detect WiFi and Display SSID Name
                 this.mWiFiInfo.WiFi_Status_event += this.WiFiStatus_Callback;
                 this.mWiFiInfo.Init_WMI_WiFi_Watcher();
-                this.mAvaliable_Rx_Devices.Clear();
+                this.mAvailable_Rx_Devices.Clear();
                 ToastNotificationManagerCompat.History.Clear();
                 Background_Version_Detect();
-                CheckFirtLaunch();
+                CheckFirstLaunch();
             }
         }
 
@@ -111,7 +111,7 @@ namespace CalteNor {
             ResourceDic = new ResourceDictionary();
             string Registry_language = null;
 
-            if (Alririo_ReadWriteRegistry.Get_OS_Launguage(ref Registry_language) == true) {
+            if (Alririo_ReadWriteRegistry.Get_Language(ref Registry_language) == true) {
                 current_language = Registry_language;
             }
 
@@ -236,7 +236,7 @@ namespace CalteNor {
             }
         }
 
-        private void CheckFirtLaunch() {
+        private void CheckFirstLaunch() {
             if (Alririo_ReadWriteRegistry.Get_Is1stLaunch() == true) {
                 Alririo_ReadWriteRegistry.Set_Is1stLaunch(false);
                 this.Dispatcher.Invoke((Action)(() =>
@@ -380,7 +380,7 @@ namespace CalteNor {
         }
 
         private void Button_Mirroring_Click(object sender, RoutedEventArgs e) {
-            Cast_To_MirroMode(mSelectRxDevice_index);
+            Cast_To_MirrorMode(mSelectRxDevice_index);
         }
 
         private void Button_Extended_Click(object sender, RoutedEventArgs e) {
@@ -400,7 +400,7 @@ namespace CalteNor {
             ListBox_Rx_Device_List.Items.Clear();
             this.mSearch_count             = 0;
             mTimer_check_RxDevice.Start();
-            mAvaliable_Rx_Devices.Clear();
+            mAvailable_Rx_Devices.Clear();
             mCurrent_Connected_Device = "";
         }
 
@@ -421,7 +421,7 @@ namespace CalteNor {
         private void Frame_mainPage_Navigated(object sender, NavigationEventArgs e) {
         }
 
-        public void Cast_To_MirroMode(uint select_device_index) {
+        public void Cast_To_MirrorMode(uint select_device_index) {
             this.Dispatcher.Invoke(delegate {
                 ToastNotificationManagerCompat.History.Clear();
                 mCurrent_DisplayMode = (int)DISPLAY_MODE.DPS_DISPLAY_MODE_MIRROR;
@@ -447,16 +447,16 @@ namespace CalteNor {
             bool display_mode = false;
             if ((e as NotificationArgs).Display_Mode == 1)  {
                 mSelectRxDevice_index = (uint)((NotificationArgs)e).Device_Index;
-                mCurrent_Connected_Device = this.mAvaliable_Rx_Devices[(int)mSelectRxDevice_index];
+                mCurrent_Connected_Device = this.mAvailable_Rx_Devices[(int)mSelectRxDevice_index];
                 UIData.Current_device = mCurrent_Connected_Device;
-                Cast_To_MirroMode(mSelectRxDevice_index);
+                Cast_To_MirrorMode(mSelectRxDevice_index);
                 Debug.WriteLine("Alririo: @@@@ Notification_Callback Connect Device = " + mCurrent_Connected_Device + ", index = " + mSelectRxDevice_index);
                 Debug.WriteLine("Alririo: Notification_Callback Mirroring = " + display_mode);
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Notification_Callback Connect Device = " + mCurrent_Connected_Device + ", index = " + mSelectRxDevice_index);
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Notification_Callback Mirroring = " + display_mode);
             } else if ((e as NotificationArgs).Display_Mode == 2)  {
                 mSelectRxDevice_index = (uint)((NotificationArgs)e).Device_Index;
-                mCurrent_Connected_Device = this.mAvaliable_Rx_Devices[(int)mSelectRxDevice_index];
+                mCurrent_Connected_Device = this.mAvailable_Rx_Devices[(int)mSelectRxDevice_index];
                 UIData.Current_device = mCurrent_Connected_Device;
                 Cast_To_ExtendMode(mSelectRxDevice_index);
                 Debug.WriteLine("Alririo: Notification_Callback Connect Device = " + mCurrent_Connected_Device + ", index = " + mSelectRxDevice_index);
@@ -535,9 +535,9 @@ namespace CalteNor {
             Debug.WriteLine("Alririo: Cost Time = " + cost_time);
         }
 
-        private void Serach_Rx_device() {
-            Debug.WriteLine("Alririo: Serach_Rx_device - mInit_Result & mIsFoundDevice: " + mInit_Result + ", " + mIsFoundDevice);
-            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Serach_Rx_device - mInit_Result & mIsFoundDevice: " + mInit_Result + ", " + mIsFoundDevice);
+        private void Search_Rx_device() {
+            Debug.WriteLine("Alririo: Search_Rx_device - mInit_Result & mIsFoundDevice: " + mInit_Result + ", " + mIsFoundDevice);
+            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Search_Rx_device - mInit_Result & mIsFoundDevice: " + mInit_Result + ", " + mIsFoundDevice);
             mSelectRxDevice_index = 0;
             new Thread(() => {
                 Thread.CurrentThread.IsBackground = true;
@@ -545,14 +545,14 @@ namespace CalteNor {
                     bool ret = false;
                     uint rx_device_count = 0;
                     string device_name = "Alririo Tablet";
-                    this.mAvaliable_Rx_Devices.Clear();
+                    this.mAvailable_Rx_Devices.Clear();
 
                     ret = DisplayPass_API.Rx_DeviceSearch(ref rx_device_count, this.mAM_Search_Interval);
 
                     if ((rx_device_count != 0) & (ret == true)) {
                         mIsFoundDevice = true;
-                        Debug.WriteLine("Alririo: Serach_Rx_device - Found RX !!!!");
-                        Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Serach_Rx_device - Found RX !!!!");
+                        Debug.WriteLine("Alririo: Search_Rx_device - Found RX !!!!");
+                        Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Search_Rx_device - Found RX !!!!");
                         IntPtr intptr_RX_List = new IntPtr();
                         DisplayPass_API.DEVICE_LIST[] Rx_Device_List = new DisplayPass_API.DEVICE_LIST[rx_device_count];
                         intptr_RX_List = DisplayPass_API.Get_Current_Device_List();
@@ -562,16 +562,16 @@ namespace CalteNor {
                                 typeof(DisplayPass_API.DEVICE_LIST));
                             device_name = Marshal.PtrToStringAnsi(Rx_Device_List[i].customname);
 
-                            this.mAvaliable_Rx_Devices.Add(device_name);
-                            Debug.WriteLine("Alririo: Serach_Rx_device - rx_device_list = " + i + ", " + device_name + ", " + Marshal.PtrToStringAnsi(Rx_Device_List[i].hostname) + ", " +
+                            this.mAvailable_Rx_Devices.Add(device_name);
+                            Debug.WriteLine("Alririo: Search_Rx_device - rx_device_list = " + i + ", " + device_name + ", " + Marshal.PtrToStringAnsi(Rx_Device_List[i].hostname) + ", " +
                                             Marshal.PtrToStringAnsi(Rx_Device_List[i].ipaddress));
-                            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Serach_Rx_device - rx_device_list = " + i + ", " + device_name + ", " +
+                            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Search_Rx_device - rx_device_list = " + i + ", " + device_name + ", " +
                                                            Marshal.PtrToStringAnsi(Rx_Device_List[i].hostname) + ", " + Marshal.PtrToStringAnsi(Rx_Device_List[i].ipaddress));
                         }
 
                         Thread.Sleep(DELAY_TIME);
-                        Debug.WriteLine("Alririo: Serach_Rx_device - Start Select_Rx_Connection");
-                        Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Serach_Rx_device - Start Select_Rx_Connection");
+                        Debug.WriteLine("Alririo: Search_Rx_device - Start Select_Rx_Connection");
+                        Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Search_Rx_device - Start Select_Rx_Connection");
 
                         this.Dispatcher.Invoke(delegate {
                             Lable_device_cont.Content = rx_device_count;
@@ -580,20 +580,20 @@ namespace CalteNor {
                             string pinned_name = null;
                             Alririo_ReadWriteRegistry.Get_PinnedDeviceName(ref pinned_name);
                             if (rx_device_count == 1) {
-                                mCurrent_Connected_Device = this.mAvaliable_Rx_Devices[0];
+                                mCurrent_Connected_Device = this.mAvailable_Rx_Devices[0];
                                 UIData.Current_device = mCurrent_Connected_Device;
                                 mSelectRxDevice_index = 0;
                                 Toggle_Background_Detect.IsChecked = false;
                                 mIsDeviceConnected = DisplayPass_API.Select_Rx_Connection(mSelectRxDevice_index);
                                 if (mIsSupportQuickConnection && (!mIsManualDisconnect) && (string.Compare(mCurrent_Connected_Device, pinned_name) == 0)) {
-                                    Debug.WriteLine("Alririo: Serach_Rx_device - Search Device: Found pinned device !!");
-                                    Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Serach_Rx_device - Search Device: Found pinned device !!");
+                                    Debug.WriteLine("Alririo: Search_Rx_device - Search Device: Found pinned device !!");
+                                    Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Search_Rx_device - Search Device: Found pinned device !!");
                                     Thread.Sleep(DELAY_TIME);
-                                    Debug.WriteLine("Alririo: Serach_Rx_device - mCurrent_DisplayMode =  " + mCurrent_DisplayMode);
+                                    Debug.WriteLine("Alririo: Search_Rx_device - mCurrent_DisplayMode =  " + mCurrent_DisplayMode);
                                     if (mCurrent_DisplayMode == (int)DISPLAY_MODE.DPS_DISPLAY_MODE_MIRROR) {
-                                        Cast_To_MirroMode(mSelectRxDevice_index);
+                                        Cast_To_MirrorMode(mSelectRxDevice_index);
                                         mIsShowNotification = true;
-                                        mNotification.ShowNotification_Quick(this.mAvaliable_Rx_Devices);
+                                        mNotification.ShowNotification_Quick(this.mAvailable_Rx_Devices);
                                         if (Grid_NoDevice.Visibility == Visibility.Visible) {
                                             Grid_Gray.Visibility     = Visibility.Hidden;
                                             Grid_NoDevice.Visibility = Visibility.Hidden;
@@ -604,7 +604,7 @@ namespace CalteNor {
                                 if (Grid_NoDevice.Visibility == Visibility.Visible) {
                                     Grid_Gray.Visibility     = Visibility.Hidden;
                                     Grid_NoDevice.Visibility = Visibility.Hidden;
-                                    Debug.WriteLine("Alririo: Serach_Rx_device - Go to Page_DeviceList");
+                                    Debug.WriteLine("Alririo: Search_Rx_device - Go to Page_DeviceList");
                                     Page_DeviceList page     = new Page_DeviceList();
                                     Frame_mainPage.NavigationService.Navigate(page);
                                     Frame_mainPage.Visibility      = Visibility.Visible;
@@ -612,44 +612,44 @@ namespace CalteNor {
                                 }
 
                                 if (!mIsShowNotification) {
-                                    mNotification.ShowNotification(this.mAvaliable_Rx_Devices, this.mMulti_language_connected_info1, this.mMulti_language_connected_info2,
+                                    mNotification.ShowNotification(this.mAvailable_Rx_Devices, this.mMulti_language_connected_info1, this.mMulti_language_connected_info2,
                                         this.mMulti_language_Mirror, this.mMulti_language_Extend);
                                     mIsShowNotification = true;
                                 }
 
-                                Debug.WriteLine("Alririo: Serach_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
-                                Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Serach_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
+                                Debug.WriteLine("Alririo: Search_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
+                                Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Search_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
                                 mPrevious_Connected_Device = mCurrent_Connected_Device;
                             } else {
                                 int default_rx_index = 0;
 
-                                for (int i = 0; i < this.mAvaliable_Rx_Devices.Count; i++) {
-                                    if (string.Compare(this.mAvaliable_Rx_Devices[i], pinned_name) == 0) {
+                                for (int i = 0; i < this.mAvailable_Rx_Devices.Count; i++) {
+                                    if (string.Compare(this.mAvailable_Rx_Devices[i], pinned_name) == 0) {
                                         default_rx_index = i;
                                         break;
                                     }
                                 }
 
-                                mCurrent_Connected_Device = this.mAvaliable_Rx_Devices[default_rx_index];
+                                mCurrent_Connected_Device = this.mAvailable_Rx_Devices[default_rx_index];
                                 mSelectRxDevice_index = (uint)default_rx_index;
                                 UIData.Current_device = mCurrent_Connected_Device;
                                 Toggle_Background_Detect.IsChecked = false;
                                 mIsDeviceConnected = DisplayPass_API.Select_Rx_Connection((uint)default_rx_index);
                                 if (mIsSupportQuickConnection && (!mIsManualDisconnect) && (string.Compare(mCurrent_Connected_Device, pinned_name) == 0)) {
-                                    Debug.WriteLine("Alririo: Serach_Rx_device - Found pinned device = " + default_rx_index);
-                                    Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Serach_Rx_device - Found pinned device = " + default_rx_index);
+                                    Debug.WriteLine("Alririo: Search_Rx_device - Found pinned device = " + default_rx_index);
+                                    Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Search_Rx_device - Found pinned device = " + default_rx_index);
 
                                     if (mCurrent_DisplayMode == (int)DISPLAY_MODE.DPS_DISPLAY_MODE_MIRROR) {
-                                        mNotification.ShowNotification_Quick(this.mAvaliable_Rx_Devices);
-                                        Cast_To_MirroMode(mSelectRxDevice_index);
+                                        mNotification.ShowNotification_Quick(this.mAvailable_Rx_Devices);
+                                        Cast_To_MirrorMode(mSelectRxDevice_index);
                                         mIsShowNotification = true;
                                         if (Grid_NoDevice.Visibility == Visibility.Visible) {
                                             Grid_Gray.Visibility     = Visibility.Hidden;
                                             Grid_NoDevice.Visibility = Visibility.Hidden;
                                         }
 
-                                        Page_DisplaMode Displa_Mode  = new Page_DisplaMode();
-                                        Frame_mainPage.NavigationService.Navigate(Displa_Mode);
+                                        Page_DisplaMode page  = new Page_DisplaMode();
+                                        Frame_mainPage.NavigationService.Navigate(page);
                                         Frame_mainPage.Visibility      = Visibility.Visible;
                                         Frame_mainPage.NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden;
                                     }
@@ -662,18 +662,18 @@ namespace CalteNor {
                                     Frame_mainPage.NavigationService.Navigate(page);
                                     Frame_mainPage.Visibility      = Visibility.Visible;
                                     Frame_mainPage.NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden;
-                                    Debug.WriteLine("Alririo: Serach_Rx_device - Go to Page_DeviceList");
+                                    Debug.WriteLine("Alririo: Search_Rx_device - Go to Page_DeviceList");
                                 }
 
                                 if (!mIsShowNotification) {
-                                    mNotification.ShowNotification(this.mAvaliable_Rx_Devices, this.mMulti_language_connected_info1, this.mMulti_language_connected_info2,
+                                    mNotification.ShowNotification(this.mAvailable_Rx_Devices, this.mMulti_language_connected_info1, this.mMulti_language_connected_info2,
                                         this.mMulti_language_Mirror, this.mMulti_language_Extend);
                                     mIsShowNotification = true;
                                 }
 
                                 mPrevious_Connected_Device = mCurrent_Connected_Device;
-                                Debug.WriteLine("Alririo: Serach_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
-                                Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Serach_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
+                                Debug.WriteLine("Alririo: Search_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
+                                Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Search_Rx_device - mCurrent_Connected_Device, mPrevious_Connected_Device = " + mCurrent_Connected_Device + ", " + mPrevious_Connected_Device);
                             }
 
                             mIsManualDisconnect = false;
@@ -681,8 +681,8 @@ namespace CalteNor {
                         });
                     }
 
-                    Debug.WriteLine("Alririo: Serach_Rx_device - MainWindow Search Loop Finished!! ");
-                    Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Serach_Rx_device - MainWindow Search Loop Finished!!");
+                    Debug.WriteLine("Alririo: Search_Rx_device - MainWindow Search Loop Finished!! ");
+                    Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Search_Rx_device - MainWindow Search Loop Finished!!");
                 }
             }).Start();
         }
@@ -702,7 +702,7 @@ namespace CalteNor {
 
             if (mIsAlwaysSearch == true) {
                 mSearch_count = 0;
-                Serach_Rx_device();
+                Search_Rx_device();
             } else {
                 if ((mSearch_count >= SEARCH_TIMES)) {
                     this.Dispatcher.Invoke(delegate {
@@ -711,7 +711,7 @@ namespace CalteNor {
                     });
                     mSearch_count = 0;
                 } else if (mSearch_count < SEARCH_TIMES) {
-                    this.Serach_Rx_device();
+                    this.Search_Rx_device();
                 }
 
                 mSearch_count++;
@@ -719,15 +719,15 @@ namespace CalteNor {
         }
 
         private void WiFiStatus_Callback(object sender, EventArgs e) {
-            Debug.WriteLine("Alririo: WiFiStatus_Callback: (e as WIFStatusArgs).IsConnected = " + ((WIFStatusArgs)e).IsConnected);
-            if (((WIFStatusArgs)e).IsConnected == true) {
+            Debug.WriteLine("Alririo: WiFiStatus_Callback: (e as WiFiStatusArgs).IsConnected = " + ((WiFiStatusArgs)e).IsConnected);
+            if (((WiFiStatusArgs)e).IsConnected == true) {
                 mWiFiConnected = true;
                 Debug.WriteLine("Alririo: WiFiStatus_Callback: Connected");
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: WiFiStatus_Callback: Connected");
                 Task.Run(async () => {
                     await this.Get_Connected_SSID();
                 });
-            } else if (((WIFStatusArgs)e).IsConnected == false) {
+            } else if (((WiFiStatusArgs)e).IsConnected == false) {
                 this.Dispatcher.Invoke(delegate {
                     Toggle_Background_Detect.IsChecked = false;
                     mWiFiConnected = false;
@@ -805,7 +805,7 @@ namespace CalteNor {
 
         private void button_SystemSetting_Click(object sender, RoutedEventArgs e) {
             mPageNavigate                = 0;
-            mIsPressFormMain_AppInfo     = true;
+            mIsPressFromMain_AppInfo     = true;
             Page_AppInfo page_AppInfo    = new Page_AppInfo();
             Frame_mainPage.NavigationService.Navigate(page_AppInfo);
             Frame_mainPage.Visibility          = Visibility.Visible;
@@ -834,7 +834,7 @@ namespace CalteNor {
         private void Button_Mirror_device_Click(object sender, RoutedEventArgs e) {
             Debug.WriteLine("Alririo: MainWindow: Button_Mirror_device_Click!!!");
             mCurrent_DisplayMode = (int)DISPLAY_MODE.DPS_DISPLAY_MODE_MIRROR;
-            if (mAvaliable_Rx_Devices.Count > 0) {
+            if (mAvailable_Rx_Devices.Count > 0) {
                 Page_DeviceList page = new Page_DeviceList();
                 Frame_mainPage.NavigationService.Navigate(page);
                 Frame_mainPage.Visibility = Visibility.Visible;
@@ -850,7 +850,7 @@ namespace CalteNor {
         private void Button_Extend_device_Click(object sender, RoutedEventArgs e) {
             Debug.WriteLine("Alririo: MainWindow: Button_Extend_device_Click!!!");
             mCurrent_DisplayMode = (int)DISPLAY_MODE.DPS_DISPLAY_MODE_EXTEND;
-            if (mAvaliable_Rx_Devices.Count > 0) {
+            if (mAvailable_Rx_Devices.Count > 0) {
                 Page_DeviceList page = new Page_DeviceList();
                 Frame_mainPage.NavigationService.Navigate(page);
                 Frame_mainPage.Visibility = Visibility.Visible;
@@ -864,7 +864,7 @@ namespace CalteNor {
         }
 
         private void Button_guide_Click(object sender, RoutedEventArgs e) {
-            mIsPressFormMain_UsingGuide   = true;
+            mIsPressFromMain_UsingGuide   = true;
             Page_UsingGuide page_UsingGuide     = new Page_UsingGuide();
             Frame_mainPage.NavigationService.Navigate(page_UsingGuide);
             Frame_mainPage.Visibility           = Visibility.Visible;

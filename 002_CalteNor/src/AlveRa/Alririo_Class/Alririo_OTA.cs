@@ -316,12 +316,12 @@ namespace AlveRa.Alririo_Class
         #region example Download new version Functions
 
         public static double mProgressbar_current_value = 0;
-        public static bool mIsCompelete = false;
+        public static bool mIsComplete = false;
 
-        public class DonlowadEventArgs : EventArgs
+        public class DownloadEventArgs : EventArgs
         {
             public double downloadProgress;
-            public bool IsCompelete;
+            public bool IsComplete;
         }
 
         //-----download var
@@ -333,7 +333,7 @@ namespace AlveRa.Alririo_Class
         public static void DownloadUpdate()
         {
             mProgressbar_current_value = 0;
-            mIsCompelete = false;
+            mIsComplete = false;
             DownloadUpdateProcess(DownloadURL, CurrentVersion.ToString());
         }
 
@@ -367,7 +367,7 @@ namespace AlveRa.Alririo_Class
             mProgressbar_current_value = e.ProgressPercentage;
 
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + "  Alririo OTA:: OnDownloadProgressChanged = " + mProgressbar_current_value.ToString(), true);
-            mIsCompelete = false;
+            mIsComplete = false;
             //checker your progress
             if (DownloadStateChanged != null)
             {
@@ -383,7 +383,7 @@ namespace AlveRa.Alririo_Class
             if (e.Cancelled == false && e.Error == null)
             {
                 mProgressbar_current_value = 100;
-                mIsCompelete = true;
+                mIsComplete = true;
                 if (DownloadStateChanged != null)
                 {
                     //Fire multicast delegate, if is null will produce multicast error;

@@ -14,9 +14,9 @@ namespace AlveRa.Alririo_Class
         /// <returns></returns>
         public static string Get_Update_Check_Link()
         {
-            string kk = UPDATE_CHECK_LINK_PROD;
-            CalteNor.Alririo_Class.Alririo_ReadWriteRegistry.Get_OTA_Link(ref kk);
-            return kk;
+            string update_check_link = UPDATE_CHECK_LINK_PROD;
+            CalteNor.Alririo_Class.Alririo_ReadWriteRegistry.Get_OTA_Link(ref update_check_link);
+            return update_check_link;
         }
     }
 }

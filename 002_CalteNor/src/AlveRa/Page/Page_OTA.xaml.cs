@@ -49,7 +49,7 @@ namespace AlveRa.Page
 
             string strlanguage = null;
             
-            if (CalteNor.Alririo_Class.Alririo_ReadWriteRegistry.Get_OS_Launguage(ref strlanguage))
+            if (CalteNor.Alririo_Class.Alririo_ReadWriteRegistry.Get_Language(ref strlanguage))
                 strSystemLanguage = strlanguage;
             
             Console.WriteLine("Alririo: langugae = " + strSystemLanguage);
@@ -213,8 +213,8 @@ namespace AlveRa.Page
             {
                 ProgreessBar_Download_Status.Value = AlveRa.Alririo_Class.Alririo_OTA.mProgressbar_current_value;
             });
-            System.Diagnostics.Debug.WriteLine("Alririo: OTA_DownloadStatus: " + AlveRa.Alririo_Class.Alririo_OTA.mProgressbar_current_value + ", " + AlveRa.Alririo_Class.Alririo_OTA.mIsCompelete);
-            AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_OTA: OTA_DownloadStatus: " + AlveRa.Alririo_Class.Alririo_OTA.mProgressbar_current_value + ", " + AlveRa.Alririo_Class.Alririo_OTA.mIsCompelete, true);
+            System.Diagnostics.Debug.WriteLine("Alririo: OTA_DownloadStatus: " + AlveRa.Alririo_Class.Alririo_OTA.mProgressbar_current_value + ", " + AlveRa.Alririo_Class.Alririo_OTA.mIsComplete);
+            AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_OTA: OTA_DownloadStatus: " + AlveRa.Alririo_Class.Alririo_OTA.mProgressbar_current_value + ", " + AlveRa.Alririo_Class.Alririo_OTA.mIsComplete, true);
         }
     }
 }

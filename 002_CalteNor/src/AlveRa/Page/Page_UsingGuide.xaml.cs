@@ -33,21 +33,21 @@ namespace AlveRa.Page
 
         private void SetAppLanguage()
         {
-            string launguage = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+            string language = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             string cultureName = CultureInfo.CurrentCulture.Name;
             System.Diagnostics.Debug.WriteLine(@"Alririo: The current culture is " + CultureInfo.CurrentCulture.Name);
             System.Diagnostics.Debug.WriteLine(@"Alririo: The current culture DisplayName is " + CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: current culture = " + CultureInfo.CurrentCulture.Name, true);
             ResourceDictionary rd = new ResourceDictionary();
-            string osOSDefaultLanguage = null;
+            string registryLanguage = null;
 
-            if (Alririo_ReadWriteRegistry.Get_OS_Launguage(ref osOSDefaultLanguage))
+            if (Alririo_ReadWriteRegistry.Get_Language(ref registryLanguage))
             {
-                launguage = osOSDefaultLanguage;
+                language = registryLanguage;
             }
 
-            Console.WriteLine(@"Alririo: langugae = " + launguage);
-            switch (launguage)
+            Console.WriteLine(@"Alririo: langugae = " + language);
+            switch (language)
             {
                 case "de":
                     rd.Source = new Uri("..\\Language\\de.xaml", UriKind.Relative);
@@ -289,7 +289,7 @@ namespace AlveRa.Page
                 Debug.WriteLine(string.Format("NavigationService.CanGoBack", System.Array.Empty<object>()));
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: NavigationService.CanGoBack", true);
                 NavigationService.GoBack();
-                if (MainWindow.mIsPressFormMain_UsingGuide)
+                if (MainWindow.mIsPressFromMain_UsingGuide)
                 {
                     Form.Frame_mainPage.Visibility = System.Windows.Visibility.Hidden;
                 }
@@ -314,7 +314,7 @@ namespace AlveRa.Page
                 Debug.WriteLine(string.Format("NavigationService.CanGoBack", System.Array.Empty<object>()));
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: NavigationService.CanGoBack", true);
                 NavigationService.GoBack();
-                if (MainWindow.mIsPressFormMain_UsingGuide)
+                if (MainWindow.mIsPressFromMain_UsingGuide)
                 {
                     Form.Frame_mainPage.Visibility = System.Windows.Visibility.Hidden;
                 }

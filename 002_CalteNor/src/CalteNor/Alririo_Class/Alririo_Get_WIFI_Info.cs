@@ -2,7 +2,7 @@
  * Reports Wi-Fi state in two ways. On demand, it runs netsh "wlan show interfaces" and parses the
  * SSID and signal percentage from its text, or asks NetworkListManager for the connected network's
  * name. As pushed events, two WMI watchers on NDIS media connect and disconnect notifications
- * raise WiFi_Status_event with a WIFStatusArgs. Subscribe to WiFi_Status_event before calling
+ * raise WiFi_Status_event with a WiFiStatusArgs. Subscribe to WiFi_Status_event before calling
  * Init_WMI_WiFi_Watcher, and call Stop_WMI_WiFi_Watcher only after Init, since it uses the
  * watchers Init creates. The netsh parsers log their raw output and results through
  * Alririo_Write_Log.
@@ -18,7 +18,7 @@ namespace CalteNor.Alririo_Class
     /// <summary>
     /// Passed as the EventArgs of WiFi_Status_event; subscribers cast to it to read IsConnected.
     /// </summary>
-    class WIFStatusArgs : EventArgs
+    class WiFiStatusArgs : EventArgs
     {
         public bool IsConnected;
     }
@@ -43,8 +43,8 @@ namespace CalteNor.Alririo_Class
         /// </summary>
         public string showConnectedId(ref int Wifi_Strength)
         {
-            string IP_SSID = "";
-            string Connceted_strength = "";
+            string SSID_name = "";
+            string Connected_strength = "";
 
             using Process objProcess = new Process();
             objProcess.StartInfo.FileName = "netsh.exe";
@@ -63,33 +63,33 @@ namespace CalteNor.Alririo_Class
             objProcess.WaitForExit();
             if (strOutput != null && strOutput.Contains("SSID"))
             {
-                IP_SSID = strOutput.Substring(strOutput.IndexOf("SSID"));
-                IP_SSID = IP_SSID.Substring(IP_SSID.IndexOf(":"));
-                IP_SSID = IP_SSID.Substring(2, IP_SSID.IndexOf("\n")).Trim();
+                SSID_name = strOutput.Substring(strOutput.IndexOf("SSID"));
+                SSID_name = SSID_name.Substring(SSID_name.IndexOf(":"));
+                SSID_name = SSID_name.Substring(2, SSID_name.IndexOf("\n")).Trim();
 
-                Connceted_strength = strOutput.Substring(0, strOutput.IndexOf("%") + 1);
-                Connceted_strength = Connceted_strength.Substring(Connceted_strength.LastIndexOf(":") + 1).Trim();
+                Connected_strength = strOutput.Substring(0, strOutput.IndexOf("%") + 1);
+                Connected_strength = Connected_strength.Substring(Connected_strength.LastIndexOf(":") + 1).Trim();
 
-                Debug.WriteLine("Alririo: WIFI connected to " + IP_SSID + "  " + Connceted_strength);
-                Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: WIFI connected to " + IP_SSID + "  " + Connceted_strength, true);
+                Debug.WriteLine("Alririo: WIFI connected to " + SSID_name + "  " + Connected_strength);
+                Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: WIFI connected to " + SSID_name + "  " + Connected_strength, true);
 
-                string[] Strength_split = Connceted_strength.Split('%');
+                string[] Strength_split = Connected_strength.Split('%');
                 Wifi_Strength = -1;
                 if (Strength_split.Length > 0 && Strength_split[0].Length > 0)
                 {
                     int converted_result = int.Parse(Strength_split[0]);
                     if (converted_result >= 0 && converted_result <= 100) Wifi_Strength = converted_result;
                 }
-                Debug.WriteLine("Alririo: Return Wifi data " + IP_SSID + "  " + Wifi_Strength);
-                Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Return Wifi data " + IP_SSID + "  " + Wifi_Strength, true);
+                Debug.WriteLine("Alririo: Return Wifi data " + SSID_name + "  " + Wifi_Strength);
+                Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Return Wifi data " + SSID_name + "  " + Wifi_Strength, true);
             }
-            if (IP_SSID.Length > 0) return IP_SSID;
+            if (SSID_name.Length > 0) return SSID_name;
             else return "There is no WiFi connected.";
         }
 
         public string showWIFIsignal(ref int Wifi_Strength)
         {
-            string iSID = "";
+            string SSID_name = "";
             Wifi_Strength = -1;
             using Process objProcess = new Process();
             objProcess.StartInfo.FileName = "netsh.exe";
@@ -107,12 +107,12 @@ namespace CalteNor.Alririo_Class
                 Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: ReadLine = " + line_counter + " = " + strOutput, true);
                 if (strOutput != null && strOutput.TrimStart().StartsWith("SSID"))
                 {
-                    iSID = strOutput.Substring(strOutput.IndexOf("SSID"));
-                    iSID = iSID.Substring(iSID.IndexOf(":") + 1);
+                    SSID_name = strOutput.Substring(strOutput.IndexOf("SSID"));
+                    SSID_name = SSID_name.Substring(SSID_name.IndexOf(":") + 1);
 
-                    for (int i = 0; i < iSID.Length; i++)
+                    for (int i = 0; i < SSID_name.Length; i++)
                     {
-                        Debug.WriteLine("Alririo: ReadLine @@@@@ = Wifi_Strength = " + iSID[i].ToString());
+                        Debug.WriteLine("Alririo: ReadLine @@@@@ = Wifi_Strength = " + SSID_name[i].ToString());
                     }
                 }
                 else if (strOutput != null && strOutput.Contains("%") && Wifi_Strength == -1)
@@ -143,10 +143,10 @@ namespace CalteNor.Alririo_Class
             Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: WIFI connected to " + strOutput, true);
             objProcess.WaitForExit();
 
-            Debug.WriteLine("Alririo: Return Wifi data " + iSID + "  " + Wifi_Strength);
-            Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: Return Wifi data " + iSID + "  " + Wifi_Strength, true);
+            Debug.WriteLine("Alririo: Return Wifi data " + SSID_name + "  " + Wifi_Strength);
+            Alririo_Write_Log.Log_Result_to_File(Convert.ToString(DateTime.Now) + "  Alririo_Get_WIFI_Info: Return Wifi data " + SSID_name + "  " + Wifi_Strength, true);
 
-            if (iSID.Length > 0) return iSID;
+            if (SSID_name.Length > 0) return SSID_name;
             else return "There is no WiFi connected.";
         }
         #endregion
@@ -184,9 +184,9 @@ namespace CalteNor.Alririo_Class
             string adapterName = (string)e.NewEvent.GetPropertyValue("InstanceName");
             Debug.WriteLine("Alririo: WiFi Connected：" + adapterName);
 
-            WIFStatusArgs wIFStatusArgs = new WIFStatusArgs();
-            wIFStatusArgs.IsConnected = true;
-            WiFi_Status_event.Invoke(this, wIFStatusArgs);
+            WiFiStatusArgs wiFiStatusArgs = new WiFiStatusArgs();
+            wiFiStatusArgs.IsConnected = true;
+            WiFi_Status_event.Invoke(this, wiFiStatusArgs);
         }
 
         private void DisconnectWatcher_EventArrived(object sender, EventArrivedEventArgs e)
@@ -194,9 +194,9 @@ namespace CalteNor.Alririo_Class
             string adapterName = (string)e.NewEvent.GetPropertyValue("InstanceName");
             Debug.WriteLine("Alririo: WiFi Disconnected：" + adapterName);
 
-            WIFStatusArgs wIFStatusArgs = new WIFStatusArgs();
-            wIFStatusArgs.IsConnected = false;
-            WiFi_Status_event.Invoke(this, wIFStatusArgs);
+            WiFiStatusArgs wiFiStatusArgs = new WiFiStatusArgs();
+            wiFiStatusArgs.IsConnected = false;
+            WiFi_Status_event.Invoke(this, wiFiStatusArgs);
         }
 
         #endregion

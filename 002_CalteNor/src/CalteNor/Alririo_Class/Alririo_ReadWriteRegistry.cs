@@ -166,7 +166,7 @@ namespace CalteNor.Alririo_Class
         /// Only reads; returns true only if a Language value already exists in the key, otherwise
         /// language_code is the empty string.
         /// </summary>
-        public static bool Get_OS_Launguage(ref string language_code)
+        public static bool Get_Language(ref string language_code)
         {
             try
             {

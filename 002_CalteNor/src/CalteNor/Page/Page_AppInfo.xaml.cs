@@ -47,7 +47,7 @@ namespace CalteNor.Page
 
             string temp_language = null;
 
-            if (Alririo_ReadWriteRegistry.Get_OS_Launguage(ref temp_language) == true)
+            if (Alririo_ReadWriteRegistry.Get_Language(ref temp_language) == true)
             {
                 language = temp_language;
             }
@@ -169,7 +169,7 @@ namespace CalteNor.Page
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_AppInfo: NavigationService.CanGoBack", true);
 
                 NavigationService.GoBack();
-                if (MainWindow.mIsPressFormMain_AppInfo == true)
+                if (MainWindow.mIsPressFromMain_AppInfo == true)
                     Form.Frame_mainPage.Visibility = System.Windows.Visibility.Hidden;
                 else
                     Form.Frame_mainPage.Visibility = System.Windows.Visibility.Visible;
@@ -219,8 +219,8 @@ namespace CalteNor.Page
             {
             }));
 
-            System.Diagnostics.Debug.WriteLine("Alririo: OTA_DownloadStatus: " + Alririo_OTA.mProgressbar_current_value + ", " + Alririo_OTA.mIsCompelete);
-            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_AppInfo: OTA_DownloadStatus: " + Alririo_OTA.mProgressbar_current_value + ", " + Alririo_OTA.mIsCompelete, true);
+            System.Diagnostics.Debug.WriteLine("Alririo: OTA_DownloadStatus: " + Alririo_OTA.mProgressbar_current_value + ", " + Alririo_OTA.mIsComplete);
+            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_AppInfo: OTA_DownloadStatus: " + Alririo_OTA.mProgressbar_current_value + ", " + Alririo_OTA.mIsComplete, true);
         }
 
         public void ShowQueryResult(object sender, EventArgs e)

@@ -27,7 +27,7 @@ namespace CalteNor.Page
         private bool mIsPinned;
         private int mPrePinned_index;
         private int mCurPinned_index;
-        private int mChecked_Couter;
+        private int mChecked_Counter;
         public class DeviceInfo
         {
             public DeviceInfo(bool isPinned, string deviceName)
@@ -45,7 +45,7 @@ namespace CalteNor.Page
 
             System.Diagnostics.Debug.WriteLine("Alririo: Page_DeviceList: Init");
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: Init", true);
-            Add_Device_List(Form.mAvaliable_Rx_Devices);
+            Add_Device_List(Form.mAvailable_Rx_Devices);
             SetPinDeviceGUI();
         }
         void SetAppLanguage()
@@ -55,114 +55,114 @@ namespace CalteNor.Page
             System.Diagnostics.Debug.WriteLine("Alririo: The current culture is " + System.Globalization.CultureInfo.CurrentCulture.Name);
             System.Diagnostics.Debug.WriteLine("Alririo: The current culture DisplayName is " + CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: Rcurrent culture = " + CultureInfo.CurrentCulture.Name, true);
-            ResourceDictionary WinMsg = new ResourceDictionary();
+            ResourceDictionary resourceDictionary = new ResourceDictionary();
 
-            string tem_lanugae = null;
+            string registryLanguage = null;
 
-            if (Alririo_ReadWriteRegistry.Get_OS_Launguage(ref tem_lanugae))
+            if (Alririo_ReadWriteRegistry.Get_Language(ref registryLanguage))
             {
-                languageTwoLetter = tem_lanugae;
+                languageTwoLetter = registryLanguage;
             }
             Console.WriteLine("Alririo: langugae = " + languageTwoLetter);
             switch (languageTwoLetter)
             {
                 case "de":
-                    WinMsg.Source = new Uri(@"..\Language\de.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\de.xaml", UriKind.Relative);
                     break;
                 case "en":
-                    WinMsg.Source = new Uri(@"..\Language\en.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\en.xaml", UriKind.Relative);
                     break;
                 case "es":
-                    WinMsg.Source = new Uri(@"..\Language\es.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\es.xaml", UriKind.Relative);
                     break;
                 case "fi":
-                    WinMsg.Source = new Uri(@"..\Language\fi.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\fi.xaml", UriKind.Relative);
                     break;
                 case "fr":
-                    WinMsg.Source = new Uri(@"..\Language\fr.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\fr.xaml", UriKind.Relative);
                     break;
                 case "it":
-                    WinMsg.Source = new Uri(@"..\Language\it.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\it.xaml", UriKind.Relative);
                     break;
                 case "ja":
-                    WinMsg.Source = new Uri(@"..\Language\ja.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\ja.xaml", UriKind.Relative);
                     break;
                 case "nl":
-                    WinMsg.Source = new Uri(@"..\Language\nl.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\nl.xaml", UriKind.Relative);
                     break;
                 case "pl":
-                    WinMsg.Source = new Uri(@"..\Language\pl.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\pl.xaml", UriKind.Relative);
                     break;
                 case "pt":
                     if (string.Compare(currentCulture, "pt-BR") == 0)
                     {
-                        WinMsg.Source = new Uri(@"..\Language\pt-BR.xaml", UriKind.Relative);
+                        resourceDictionary.Source = new Uri(@"..\Language\pt-BR.xaml", UriKind.Relative);
                     }
                     else
                     {
-                        WinMsg.Source = new Uri(@"..\Language\pt-PT.xaml", UriKind.Relative);
+                        resourceDictionary.Source = new Uri(@"..\Language\pt-PT.xaml", UriKind.Relative);
                     }
                     break;
                 case "ru":
-                    WinMsg.Source = new Uri(@"..\Language\ru.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\ru.xaml", UriKind.Relative);
                     break;
                 case "tr":
-                    WinMsg.Source = new Uri(@"..\Language\tr.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\tr.xaml", UriKind.Relative);
                     break;
                 case "zh":
                     if (string.Compare(currentCulture, "zh-TW") == 0)
                     {
-                        WinMsg.Source = new Uri(@"..\Language\zh-TW.xaml", UriKind.Relative);
+                        resourceDictionary.Source = new Uri(@"..\Language\zh-TW.xaml", UriKind.Relative);
                     }
                     else
                     {
-                        WinMsg.Source = new Uri(@"..\Language\zh-cN.xaml", UriKind.Relative);
+                        resourceDictionary.Source = new Uri(@"..\Language\zh-cN.xaml", UriKind.Relative);
                     }
                     break;
                 case "bg":
-                    WinMsg.Source = new Uri(@"..\Language\bg.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\bg.xaml", UriKind.Relative);
                     break;
                 case "hr":
-                    WinMsg.Source = new Uri(@"..\Language\hr.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\hr.xaml", UriKind.Relative);
                     break;
                 case "cs":
-                    WinMsg.Source = new Uri(@"..\Language\cs.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\cs.xaml", UriKind.Relative);
                     break;
                 case "da":
-                    WinMsg.Source = new Uri(@"..\Language\da.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\da.xaml", UriKind.Relative);
                     break;
                 case "el":
-                    WinMsg.Source = new Uri(@"..\Language\el.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\el.xaml", UriKind.Relative);
                     break;
                 case "hu":
-                    WinMsg.Source = new Uri(@"..\Language\hu.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\hu.xaml", UriKind.Relative);
                     break;
                 case "ko":
-                    WinMsg.Source = new Uri(@"..\Language\ko.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\ko.xaml", UriKind.Relative);
                     break;
                 case "nn":
-                    WinMsg.Source = new Uri(@"..\Language\no.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\no.xaml", UriKind.Relative);
                     break;
                 case "nb":
-                    WinMsg.Source = new Uri(@"..\Language\no.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\no.xaml", UriKind.Relative);
                     break;
                 case "ro":
-                    WinMsg.Source = new Uri(@"..\Language\ro.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\ro.xaml", UriKind.Relative);
                     break;
                 case "sk":
-                    WinMsg.Source = new Uri(@"..\Language\sk.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\sk.xaml", UriKind.Relative);
                     break;
                 case "sl":
-                    WinMsg.Source = new Uri(@"..\Language\sl.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\sl.xaml", UriKind.Relative);
                     break;
                 case "sv":
-                    WinMsg.Source = new Uri(@"..\Language\sv.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\sv.xaml", UriKind.Relative);
                     break;
                 default:
-                    WinMsg.Source = new Uri(@"..\Language\en.xaml", UriKind.Relative);
+                    resourceDictionary.Source = new Uri(@"..\Language\en.xaml", UriKind.Relative);
                     break;
             }
-            this.Resources.MergedDictionaries.Add(WinMsg);
+            this.Resources.MergedDictionaries.Add(resourceDictionary);
 
         }
 
@@ -251,8 +251,8 @@ namespace CalteNor.Page
 
             ListBox_DeviceList.ItemsSource = deviceList;
 
-            Debug.WriteLine("Alririo: Page_DeviceList: Add_Device_List = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Couter.ToString());
-            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: Add_Device_List = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Couter.ToString(), true);
+            Debug.WriteLine("Alririo: Page_DeviceList: Add_Device_List = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Counter.ToString());
+            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: Add_Device_List = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Counter.ToString(), true);
         }
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
@@ -262,11 +262,11 @@ namespace CalteNor.Page
 
             mIsPinned = true;
             mPrePinned_index = index;
-            mChecked_Couter++;
+            mChecked_Counter++;
 
-            Alririo_ReadWriteRegistry.Set_PinnedDeviceName(Form.mAvaliable_Rx_Devices[index]);
-            Debug.WriteLine("Alririo: Page_DeviceList: RadioButton_Checked = " + index.ToString() + ", " + mChecked_Couter.ToString());
-            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: RadioButton_Checked = " + index.ToString() + ", " + mChecked_Couter.ToString(), true);
+            Alririo_ReadWriteRegistry.Set_PinnedDeviceName(Form.mAvailable_Rx_Devices[index]);
+            Debug.WriteLine("Alririo: Page_DeviceList: RadioButton_Checked = " + index.ToString() + ", " + mChecked_Counter.ToString());
+            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: RadioButton_Checked = " + index.ToString() + ", " + mChecked_Counter.ToString(), true);
         }
 
         private void RadioButton_Unchecked(object sender, RoutedEventArgs e)
@@ -274,11 +274,11 @@ namespace CalteNor.Page
             var listBoxItem = (e.Source as System.Windows.Controls.RadioButton).TemplatedParent as ListBoxItem;
             var index = ListBox_DeviceList.ItemContainerGenerator.IndexFromContainer(listBoxItem);
             mIsPinned = false;
-            mChecked_Couter--;
+            mChecked_Counter--;
 
             Alririo_ReadWriteRegistry.Set_PinnedDeviceName("");
-            Debug.WriteLine("Alririo: Page_DeviceList: RadioButton_Unchecked = " + index.ToString() + ", " + mChecked_Couter.ToString());
-            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: RadioButton_Unchecked = " + index.ToString() + ", " + mChecked_Couter.ToString(), true);
+            Debug.WriteLine("Alririo: Page_DeviceList: RadioButton_Unchecked = " + index.ToString() + ", " + mChecked_Counter.ToString());
+            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: RadioButton_Unchecked = " + index.ToString() + ", " + mChecked_Counter.ToString(), true);
         }
 
         private void RadioButton_Device_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -301,12 +301,12 @@ namespace CalteNor.Page
                 e.Handled = true;
             }
 
-            if (mChecked_Couter == 1)
+            if (mChecked_Counter == 1)
             {
-                Alririo_ReadWriteRegistry.Set_PinnedDeviceName(Form.mAvaliable_Rx_Devices[mCurPinned_index]);
+                Alririo_ReadWriteRegistry.Set_PinnedDeviceName(Form.mAvailable_Rx_Devices[mCurPinned_index]);
             }
-            Debug.WriteLine("Alririo: Page_DeviceList: RadioButton_Device_PreviewMouseDown = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Couter.ToString());
-            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: RadioButton_Device_PreviewMouseDown = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Couter.ToString(), true);
+            Debug.WriteLine("Alririo: Page_DeviceList: RadioButton_Device_PreviewMouseDown = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Counter.ToString());
+            Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: RadioButton_Device_PreviewMouseDown = " + mPrePinned_index.ToString() + ", " + mCurPinned_index.ToString() + ", " + mChecked_Counter.ToString(), true);
         }
 
         private void RadioButton_Device_Click(object sender, RoutedEventArgs e)
@@ -321,11 +321,11 @@ namespace CalteNor.Page
             }
             Form.mSelectRxDevice_index = unchecked((uint)ListBox_DeviceList.SelectedIndex);
 
-            Form.UIData.Current_device = Form.mAvaliable_Rx_Devices[ListBox_DeviceList.SelectedIndex];
-            Form.mCurrent_Connected_Device = Form.mAvaliable_Rx_Devices[ListBox_DeviceList.SelectedIndex];
+            Form.UIData.Current_device = Form.mAvailable_Rx_Devices[ListBox_DeviceList.SelectedIndex];
+            Form.mCurrent_Connected_Device = Form.mAvailable_Rx_Devices[ListBox_DeviceList.SelectedIndex];
             if (Form.mCurrent_DisplayMode == 0)
             {
-                Form.Cast_To_MirroMode(Form.mSelectRxDevice_index);
+                Form.Cast_To_MirrorMode(Form.mSelectRxDevice_index);
             }
             else if (Form.mCurrent_DisplayMode == 1)
             {

@@ -64,7 +64,7 @@ namespace CalteNor.Page
             ResourceDictionary resourceDictionary = new ResourceDictionary();
             string language_name = null;
 
-            if (CalteNor.Alririo_Class.Alririo_ReadWriteRegistry.Get_OS_Launguage(ref language_name) == true)
+            if (CalteNor.Alririo_Class.Alririo_ReadWriteRegistry.Get_Language(ref language_name) == true)
             {
                 language_langname = language_name;
             }
@@ -202,7 +202,7 @@ namespace CalteNor.Page
             {
                 lock (mCast_Lock)
                 {
-                    Cast_To_MirroMode(Form.mSelectRxDevice_index);
+                    Cast_To_MirrorMode(Form.mSelectRxDevice_index);
                 }
             });
         }
@@ -247,7 +247,7 @@ namespace CalteNor.Page
         }
         private void Button_guide_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow.mIsPressFormMain_UsingGuide = false;
+            MainWindow.mIsPressFromMain_UsingGuide = false;
             Page_UsingGuide usingGuide = new Page_UsingGuide(); 
             Form.Frame_mainPage.NavigationService.Navigate(usingGuide);
             Form.Frame_mainPage.Visibility = Visibility.Visible;
@@ -257,14 +257,14 @@ namespace CalteNor.Page
         private void button_SystemSetting_Click(object sender, RoutedEventArgs e)
         {
             MainWindow.mPageNavigate = 1;
-            MainWindow.mIsPressFormMain_AppInfo = false;
+            MainWindow.mIsPressFromMain_AppInfo = false;
             Page_AppInfo Page_app = new Page_AppInfo();
             Form.Frame_mainPage.NavigationService.Navigate(Page_app);
             Form.Frame_mainPage.Visibility = Visibility.Visible;
             Form.Frame_mainPage.NavigationUIVisibility = NavigationUIVisibility.Hidden;
         }
 
-        private void Cast_To_MirroMode(uint select_device_index)
+        private void Cast_To_MirrorMode(uint select_device_index)
         {
             int counter = 0;
             bool select_rx_conn = false;
