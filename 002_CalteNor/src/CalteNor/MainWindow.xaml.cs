@@ -259,7 +259,7 @@ namespace CalteNor {
         }
 
         private nint Alririo_WndProc(nint hwnd, int msg, nint wParam, nint lParam, ref bool handled) {
-            if (msg == 0x004A) {    // WM_COPYDATA
+            if (msg == Alririo_Windows_API.WM_ALRIRIO_MESSAGE) {    // WM_COPYDATA
                 Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT sd = new Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT();
                 sd = (Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT)Marshal.PtrToStructure(lParam, typeof(Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT));
                 string strReceived = sd.lpData + "\n";
@@ -445,7 +445,7 @@ namespace CalteNor {
 
         private void Notification_Callback(object sender, EventArgs e) {
             bool display_mode = false;
-            if ((e as NotificationArgs).Display_Mode == 1)  {
+            if ((e as NotificationArgs).Display_Mode == Alririo_Notification.MIRRORING_MODE)  {
                 mSelectRxDevice_index = (uint)((NotificationArgs)e).Device_Index;
                 mCurrent_Connected_Device = this.mAvailable_Rx_Devices[(int)mSelectRxDevice_index];
                 UIData.Current_device = mCurrent_Connected_Device;
@@ -454,7 +454,7 @@ namespace CalteNor {
                 Debug.WriteLine("Alririo: Notification_Callback Mirroring = " + display_mode);
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Notification_Callback Connect Device = " + mCurrent_Connected_Device + ", index = " + mSelectRxDevice_index);
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Notification_Callback Mirroring = " + display_mode);
-            } else if ((e as NotificationArgs).Display_Mode == 2)  {
+            } else if ((e as NotificationArgs).Display_Mode == Alririo_Notification.EXTENDED_MODE)  {
                 mSelectRxDevice_index = (uint)((NotificationArgs)e).Device_Index;
                 mCurrent_Connected_Device = this.mAvailable_Rx_Devices[(int)mSelectRxDevice_index];
                 UIData.Current_device = mCurrent_Connected_Device;
@@ -804,7 +804,7 @@ namespace CalteNor {
         }
 
         private void button_SystemSetting_Click(object sender, RoutedEventArgs e) {
-            mPageNavigate                = 0;
+            mPageNavigate                = Alririo_Declaration.PAGE_NAVI_FROM_MAIN_PAGE;
             mIsPressFromMain_AppInfo     = true;
             Page_AppInfo page_AppInfo    = new Page_AppInfo();
             Frame_mainPage.NavigationService.Navigate(page_AppInfo);
@@ -875,7 +875,7 @@ namespace CalteNor {
             Grid_Gray.Visibility     = Visibility.Hidden;
             Grid_NoDevice.Visibility = Visibility.Hidden;
             mIsAlwaysSearch              = false;
-            this.mSearch_count           = 2;
+            this.mSearch_count           = SEARCH_TIMES;
         }
 
         private void Button_FAQs_Click(object sender, RoutedEventArgs e) {

@@ -28,11 +28,11 @@ namespace AlveRa.Page
             if (AlveRa.Alririo_Class.Alririo_OTA.IsFindNewVersion)
             {
                 TextBlock_SW_Version.Text = AlveRa.Alririo_Class.Alririo_OTA.CurrentVersion.ToString();
-                TabControl_OTA.SelectedIndex = 2;
+                TabControl_OTA.SelectedIndex = TABCONTROL_INDEX_NEW_UPDATE;
             }
             else
             {
-                TabControl_OTA.SelectedIndex = 0;
+                TabControl_OTA.SelectedIndex = TABCONTROL_INDEX_CHECK_APP_UPDATE;
             }
             
         }

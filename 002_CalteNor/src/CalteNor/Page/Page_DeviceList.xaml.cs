@@ -186,7 +186,7 @@ namespace CalteNor.Page
         }
         void SetPinDeviceGUI()
         {
-            if (Form.mCurrent_DisplayMode == 1) //Extend mode
+            if (Form.mCurrent_DisplayMode == Alririo_Declaration.DISPLAY_EXTENDED) //Extend mode
             {
                 if (ListBox_DeviceList.Items.Count > 0)
                 {
@@ -323,11 +323,11 @@ namespace CalteNor.Page
 
             Form.UIData.Current_device = Form.mAvailable_Rx_Devices[ListBox_DeviceList.SelectedIndex];
             Form.mCurrent_Connected_Device = Form.mAvailable_Rx_Devices[ListBox_DeviceList.SelectedIndex];
-            if (Form.mCurrent_DisplayMode == 0)
+            if (Form.mCurrent_DisplayMode == Alririo_Declaration.DISPLAY_MIRROR)
             {
                 Form.Cast_To_MirrorMode(Form.mSelectRxDevice_index);
             }
-            else if (Form.mCurrent_DisplayMode == 1)
+            else if (Form.mCurrent_DisplayMode == Alririo_Declaration.DISPLAY_EXTENDED)
             {
                 Form.Cast_To_ExtendMode(Form.mSelectRxDevice_index);
             }

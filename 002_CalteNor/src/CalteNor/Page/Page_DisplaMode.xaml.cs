@@ -40,7 +40,7 @@ namespace CalteNor.Page
             radioButton_Mirroring.Checked += radioButton_Mirroring_Click;
             radioButton_Extend.Checked += radioButton_Extend_Click;
 
-            if (Form.mCurrent_DisplayMode == 0)
+            if (Form.mCurrent_DisplayMode == CalteNor.Alririo_Class.Alririo_Declaration.DISPLAY_MIRROR)
             {
                 radioButton_Mirroring.IsChecked = true;
             }
@@ -256,7 +256,7 @@ namespace CalteNor.Page
 
         private void button_SystemSetting_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow.mPageNavigate = 1;
+            MainWindow.mPageNavigate = CalteNor.Alririo_Class.Alririo_Declaration.PAGE_NAVI_FROM_DISPLAY_PAGE;
             MainWindow.mIsPressFromMain_AppInfo = false;
             Page_AppInfo Page_app = new Page_AppInfo();
             Form.Frame_mainPage.NavigationService.Navigate(Page_app);
@@ -272,7 +272,7 @@ namespace CalteNor.Page
             while (counter < 5 && !select_rx_conn)
             {
                 select_rx_conn = DisplayPass_API.Select_Rx_Connection(select_device_index);
-                System.Threading.Thread.Sleep(100);
+                System.Threading.Thread.Sleep(MainWindow.DELAY_TIME);
                 Debug.WriteLine("Alririo: radioButton_Mirroring_Click , Select_Rx_Connection = " + counter);
                 AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DisplayMode: radioButton_Mirroring_Click , Select_Rx_Connection = " + counter, true);
                 counter++;
@@ -281,13 +281,13 @@ namespace CalteNor.Page
             if (select_rx_conn)
             {
                 counter = 0;
-                System.Threading.Thread.Sleep(100);
+                System.Threading.Thread.Sleep(MainWindow.DELAY_TIME);
                 mResult = (DisplayPass_API.DPS_ERROR)DisplayPass_API.Display_Mirror_Mode();
-                System.Threading.Thread.Sleep(100);
+                System.Threading.Thread.Sleep(MainWindow.DELAY_TIME);
                 while (counter < 5 && mResult == DisplayPass_API.DPS_ERROR.DPS_ERROR_ALREADY_IN_DISPLAY_MODE)
                 {
                     mResult = (DisplayPass_API.DPS_ERROR)DisplayPass_API.Display_Off_Mode();
-                    System.Threading.Thread.Sleep(100);
+                    System.Threading.Thread.Sleep(MainWindow.DELAY_TIME);
                     mResult = (DisplayPass_API.DPS_ERROR)DisplayPass_API.Display_Mirror_Mode();
                     Debug.WriteLine("Alririo: radioButton_Mirroring_Click , Display_Mirror_Mode = " + counter);
                     AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DisplayMode: radioButton_Mirroring_Click , Display_Mirror_Mode = " + counter, true);
@@ -303,7 +303,7 @@ namespace CalteNor.Page
             while (counter < 5 && !select_rx_conn)
             {
                 select_rx_conn = DisplayPass_API.Select_Rx_Connection(select_device_index);
-                System.Threading.Thread.Sleep(100);
+                System.Threading.Thread.Sleep(MainWindow.DELAY_TIME);
                 Debug.WriteLine("Alririo: radioButton_Extend_Click , Select_Rx_Connection = " + counter);
                 AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DisplayMode: radioButton_Extend_Click , Select_Rx_Connection = " + counter, true);
                 counter++;
@@ -311,12 +311,12 @@ namespace CalteNor.Page
             if (select_rx_conn)
             {
                 counter = 0;
-                System.Threading.Thread.Sleep(100);
+                System.Threading.Thread.Sleep(MainWindow.DELAY_TIME);
                 mResult = (DisplayPass_API.DPS_ERROR)DisplayPass_API.Display_Extended_Mode();
                 while (counter < 5 && mResult == DisplayPass_API.DPS_ERROR.DPS_ERROR_ALREADY_IN_DISPLAY_MODE)
                 {
                     mResult = (DisplayPass_API.DPS_ERROR)DisplayPass_API.Display_Off_Mode();
-                    System.Threading.Thread.Sleep(100);
+                    System.Threading.Thread.Sleep(MainWindow.DELAY_TIME);
                     mResult = (DisplayPass_API.DPS_ERROR)DisplayPass_API.Display_Extended_Mode();
                     Debug.WriteLine("Alririo: radioButton_Extend_Click , Display_Extend_Mode = " + counter);
                     AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DisplayMode: radioButton_Extend_Click , Display_Extend_Mode = " + counter, true);
