@@ -239,13 +239,13 @@ namespace CalteNor {
         private void CheckFirstLaunch() {
             if (Alririo_ReadWriteRegistry.Get_Is1stLaunch() == true) {
                 Alririo_ReadWriteRegistry.Set_Is1stLaunch(false);
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     Page_UsingGuide page = new Page_UsingGuide();
                     Frame_mainPage.NavigationService.Navigate(page);
                     Frame_mainPage.Visibility      = Visibility.Visible;
                     Frame_mainPage.NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden;
-                }));
+                });
             } else {
                 Alririo_ReadWriteRegistry.Set_Is1stLaunch(false);
             }
@@ -260,8 +260,7 @@ namespace CalteNor {
 
         private nint Alririo_WndProc(nint hwnd, int msg, nint wParam, nint lParam, ref bool handled) {
             if (msg == Alririo_Windows_API.WM_ALRIRIO_MESSAGE) {    // WM_COPYDATA
-                Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT sd = new Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT();
-                sd = (Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT)Marshal.PtrToStructure(lParam, typeof(Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT));
+                Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT sd = Marshal.PtrToStructure<Alririo_Windows_API.ALRIRIO_MESSAGE_STRUCT>(lParam);
                 string strReceived = sd.lpData + "\n";
                 this.Topmost   = true;
                 this.Topmost   = false;
@@ -446,7 +445,7 @@ namespace CalteNor {
         private void Notification_Callback(object sender, EventArgs e) {
             bool display_mode = false;
             if ((e as NotificationArgs).Display_Mode == Alririo_Notification.MIRRORING_MODE)  {
-                mSelectRxDevice_index = (uint)((NotificationArgs)e).Device_Index;
+                mSelectRxDevice_index = ((NotificationArgs)e).Device_Index;
                 mCurrent_Connected_Device = this.mAvailable_Rx_Devices[(int)mSelectRxDevice_index];
                 UIData.Current_device = mCurrent_Connected_Device;
                 Cast_To_MirrorMode(mSelectRxDevice_index);
@@ -455,7 +454,7 @@ namespace CalteNor {
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Notification_Callback Connect Device = " + mCurrent_Connected_Device + ", index = " + mSelectRxDevice_index);
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: Notification_Callback Mirroring = " + display_mode);
             } else if ((e as NotificationArgs).Display_Mode == Alririo_Notification.EXTENDED_MODE)  {
-                mSelectRxDevice_index = (uint)((NotificationArgs)e).Device_Index;
+                mSelectRxDevice_index = ((NotificationArgs)e).Device_Index;
                 mCurrent_Connected_Device = this.mAvailable_Rx_Devices[(int)mSelectRxDevice_index];
                 UIData.Current_device = mCurrent_Connected_Device;
                 Cast_To_ExtendMode(mSelectRxDevice_index);
@@ -553,13 +552,11 @@ namespace CalteNor {
                         mIsFoundDevice = true;
                         Debug.WriteLine("Alririo: Search_Rx_device - Found RX !!!!");
                         Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " MainWindow: : Search_Rx_device - Found RX !!!!");
-                        IntPtr intptr_RX_List = new IntPtr();
                         DisplayPass_API.DEVICE_LIST[] Rx_Device_List = new DisplayPass_API.DEVICE_LIST[rx_device_count];
-                        intptr_RX_List = DisplayPass_API.Get_Current_Device_List();
+                        IntPtr intptr_RX_List = DisplayPass_API.Get_Current_Device_List();
 
                         for (int i = 0; i < rx_device_count; i++) {
-                            Rx_Device_List[i] = (DisplayPass_API.DEVICE_LIST)Marshal.PtrToStructure(intptr_RX_List + (Marshal.SizeOf(typeof(DisplayPass_API.DEVICE_LIST)) * i),
-                                typeof(DisplayPass_API.DEVICE_LIST));
+                            Rx_Device_List[i] = Marshal.PtrToStructure<DisplayPass_API.DEVICE_LIST>(intptr_RX_List + (Marshal.SizeOf<DisplayPass_API.DEVICE_LIST>() * i));
                             device_name = Marshal.PtrToStringAnsi(Rx_Device_List[i].customname);
 
                             this.mAvailable_Rx_Devices.Add(device_name);

@@ -107,13 +107,8 @@ namespace AlveRa.Alririo_Class
         {
             IsFindNewVersion = false;
             Assembly assembly = Assembly.GetEntryAssembly();
-            var company = (AssemblyCompanyAttribute)GetAttribute(assembly, typeof(AssemblyCompanyAttribute));
             var title = (AssemblyTitleAttribute)GetAttribute(assembly, typeof(AssemblyTitleAttribute));
             AppTitle = title is not null ? title.Title : assembly.GetName().Name;
-            if (company is not null)
-            {
-                _ = company.Company;
-            }
 
             InstalledVersion = assembly.GetName().Version;
 

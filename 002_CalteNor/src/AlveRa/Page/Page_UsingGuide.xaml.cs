@@ -286,7 +286,7 @@ namespace AlveRa.Page
         {
             if (NavigationService.CanGoBack)
             {
-                Debug.WriteLine(string.Format("NavigationService.CanGoBack", System.Array.Empty<object>()));
+                Debug.WriteLine("NavigationService.CanGoBack");
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: NavigationService.CanGoBack", true);
                 NavigationService.GoBack();
                 if (MainWindow.mIsPressFromMain_UsingGuide)
@@ -302,7 +302,7 @@ namespace AlveRa.Page
             {
                 Form.Frame_mainPage.Visibility = Visibility.Hidden;
                 Form.Frame_mainPage.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-                Debug.WriteLine(string.Format("NavigationService.Can not GoBack", System.Array.Empty<object>()));
+                Debug.WriteLine("NavigationService.Can not GoBack");
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: NavigationService.Can not GoBack", true);
             }
         }
@@ -311,7 +311,7 @@ namespace AlveRa.Page
         {
             if (NavigationService.CanGoBack)
             {
-                Debug.WriteLine(string.Format("NavigationService.CanGoBack", System.Array.Empty<object>()));
+                Debug.WriteLine("NavigationService.CanGoBack");
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: NavigationService.CanGoBack", true);
                 NavigationService.GoBack();
                 if (MainWindow.mIsPressFromMain_UsingGuide)
@@ -327,7 +327,7 @@ namespace AlveRa.Page
             {
                 Form.Frame_mainPage.Visibility = Visibility.Hidden;
                 Form.Frame_mainPage.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-                Debug.WriteLine(string.Format("NavigationService.Can not GoBack", System.Array.Empty<object>()));
+                Debug.WriteLine("NavigationService.Can not GoBack");
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_UsingGuide: NavigationService.Can not GoBack", true);
             }
         }

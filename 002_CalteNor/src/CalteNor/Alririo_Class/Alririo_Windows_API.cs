@@ -202,7 +202,7 @@ namespace CalteNor.Alririo_Class
         {
             int length = Encoding.Default.GetBytes(message).Length;
             ALRIRIO_MESSAGE_STRUCT wdata;
-            wdata.dwData = (IntPtr)0;
+            wdata.dwData = IntPtr.Zero;
             wdata.cbData = length + 1;
             wdata.lpData = message;
 
@@ -237,7 +237,6 @@ namespace CalteNor.Alririo_Class
                     {
                         StringBuilder sbTitle = new StringBuilder((int)GetWindowTextLength(hWnd) + 1);
                         GetWindowText(hWnd, sbTitle, (uint)sbTitle.Capacity);
-                        string Title = sbTitle.ToString();
                         if (sb.ToString().StartsWith(@"HwndWrapper") && IsApplicationWindow(hWnd))
                         {
                             result = hWnd;

@@ -171,7 +171,7 @@ namespace CalteNor.Page
         {
             if (this.NavigationService.CanGoBack)
             {
-                System.Diagnostics.Debug.WriteLine(String.Format("NavigationService.CanGoBack"));
+                System.Diagnostics.Debug.WriteLine("NavigationService.CanGoBack");
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() +" Page_DeviceList: NavigationService.CanGoBack", true);
                 this.NavigationService.GoBack();
                 Form.Frame_mainPage.Visibility = Visibility.Hidden;
@@ -180,7 +180,7 @@ namespace CalteNor.Page
             {
                 Form.Frame_mainPage.Visibility = Visibility.Hidden;
                 Form.Frame_mainPage.NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden;
-                System.Diagnostics.Debug.WriteLine(String.Format("NavigationService.Can not GoBack"));
+                System.Diagnostics.Debug.WriteLine("NavigationService.Can not GoBack");
                 Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DeviceList: NavigationService.Can not GoBack", true);
             }
         }
@@ -200,8 +200,8 @@ namespace CalteNor.Page
 
                                 if (container != null)
                                 {
-                                    var button_circle = container.Template.FindName("RadioButton_Device", ListBox_DeviceList.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement) as System.Windows.Controls.RadioButton;
-                                    var Text_devicename = container.Template.FindName("TextBlock_DeviceName", ListBox_DeviceList.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement) as System.Windows.Controls.TextBlock;
+                                    var button_circle = container.Template.FindName("RadioButton_Device", container) as System.Windows.Controls.RadioButton;
+                                    var Text_devicename = container.Template.FindName("TextBlock_DeviceName", container) as System.Windows.Controls.TextBlock;
                                     Debug.WriteLine("Alririo Page_DeviceList: device count = " + i.ToString());
                                     
                                     if (button_circle != null)
@@ -319,7 +319,7 @@ namespace CalteNor.Page
             {
                 return;
             }
-            Form.mSelectRxDevice_index = unchecked((uint)ListBox_DeviceList.SelectedIndex);
+            Form.mSelectRxDevice_index = (uint)ListBox_DeviceList.SelectedIndex;
 
             Form.UIData.Current_device = Form.mAvailable_Rx_Devices[ListBox_DeviceList.SelectedIndex];
             Form.mCurrent_Connected_Device = Form.mAvailable_Rx_Devices[ListBox_DeviceList.SelectedIndex];

@@ -225,7 +225,7 @@ namespace CalteNor.Page
 
             if (this.NavigationService.CanGoBack)
             {
-                Debug.WriteLine(string.Format("NavigationService.CanGoBack"));
+                Debug.WriteLine("NavigationService.CanGoBack");
                 AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DisplayMode: NavigationService.CanGoBack", true);
                 NavigationService.GoBack();
                 Form.Frame_mainPage.Visibility = Visibility.Hidden;
@@ -236,7 +236,7 @@ namespace CalteNor.Page
             {
                 Form.Frame_mainPage.Visibility = Visibility.Hidden;
                 Form.Frame_mainPage.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-                Debug.WriteLine(string.Format("NavigationService.Can not GoBack"));
+                Debug.WriteLine("NavigationService.Can not GoBack");
                 AlveRa.Alririo_Class.Alririo_Write_Log.Log_Result_to_File(DateTime.Now.ToString() + " Page_DisplayMode: NavigationService.Can not GoBack", true);
             }
         }
