@@ -71,7 +71,7 @@ namespace JaldeVan
 
             for (int i = 0; i < Cnt; i++)
             {
-                Debug.WriteLine((args[i]).ToString());
+                Debug.WriteLine(args[i]);
             }
 
             if (Cnt == 1)
