@@ -54,7 +54,7 @@ namespace AlveRa.Alririo_Class
             }
         }
 
-        public static void Cancel_QueryServer_backgroundwoker()
+        public static void Cancel_QueryServer_backgroundworker()
         {
             if (backgroundWorker is not null)
             {
